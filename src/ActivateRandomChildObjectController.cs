@@ -1,0 +1,31 @@
+using UnityEngine;
+using System;
+
+public class ActivateRandomChildObjectController : MonoBehaviour
+{
+    [SerializeField]
+    bool ensureOtherChildsAreDeactivated = true;
+
+    /// <summary>
+    /// Activates a random child object on enable
+    /// </summary>
+    void OnEnable()
+    {
+        int childCount = transform.childCount;
+
+        if (childCount > 0)
+        {
+            if (ensureOtherChildsAreDeactivated)
+            {
+                for (int i = 0; i < childCount; i++)
+                {
+                    transform.GetChild(i).gameObject.SetActive(false);
+                }
+            }
+
+            System.Random gen = new System.Random();
+            int prob = gen.Next(childCount);
+            transform.GetChild(prob).gameObject.SetActive(true);
+        }
+    }
+}

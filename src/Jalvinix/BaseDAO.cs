@@ -1,0 +1,13 @@
+using System;
+
+namespace Jalvinix {
+    [Serializable]
+    public class BaseDAO {
+        /// <summary>
+        /// The base always returns null.
+        /// </summary>
+        public BaseDAO Create() {
+            return null;
+        }
+    }
+}

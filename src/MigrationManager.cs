@@ -1,0 +1,17 @@
+using UnityEngine;
+using Newtonsoft.Json;
+using Jalvinix.Common;
+using Jalvinix.Serializer;
+
+public class MigrationManager
+{
+    /// <summary>
+    /// No migration steps exist yet; RunMigrations returns the player data unchanged.
+    /// </summary>
+    public static int migrationVersion = 1;
+
+    public static PlayerData RunMigrations(PlayerData player)
+    {
+        return player;
+    }
+}

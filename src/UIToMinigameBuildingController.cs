@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UIToMinigameBuildingController : MonoBehaviour
+{
+    /// <summary>
+    /// Taps on this object have no effect.
+    /// </summary>
+    private void OnMouseDown()
+    {
+    }
+}
