@@ -33,7 +33,7 @@ public static class AssetHelper
     /// <summary>
     /// Using a cached game object, it instantiates an asset prefab under a desired parent and returns the instantiated asset.
     /// </summary>
-    public static GameObject InstantiateAsset(string assetPath, Transform parent, bool instantiateInWorldSpace = false)
+    public static GameObject InstantiateAsset(this string assetPath, Transform parent, bool instantiateInWorldSpace = false)
     {
         GameObject prefab = Load(assetPath);
         return GameObject.Instantiate(prefab, parent, instantiateInWorldSpace);
@@ -42,10 +42,15 @@ public static class AssetHelper
     /// <summary>
     /// Instantiates an asset prefab. Performs a cast before returning 
     /// </summary>
-    public static T InstantiateAsset<T>(Object prefab, Transform parent, bool instantiateInWorldSpace = false) where T : Object
+    public static T InstantiateAsset<T>(this Object prefab, Transform parent, bool instantiateInWorldSpace = false) where T : Object
     {
         var clone = Object.Instantiate(prefab, parent, instantiateInWorldSpace);
         return clone as T;
+    }
+
+    public static GameObject InstantiateAsset(this GameObject prefab, Transform parent, bool instantiateInWorldSpace = false)
+    {
+        return InstantiateAsset<GameObject>(prefab, parent, instantiateInWorldSpace);
     }
 
     public static GameObject InstantiateAsset(string assetPath, Vector3 pos, Quaternion rot)

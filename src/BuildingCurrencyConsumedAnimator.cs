@@ -41,7 +41,7 @@ public class BuildingCurrencyConsumedAnimator : MonoBehaviour
             behaviour.Init( sprite.sprite, $"-{amounts[i]}");
 
             var aux = new Vector3(buildingPos.x, buildingPos.y + 1.5f, buildingPos.z);
-            var viewPoint =  CanvasUtility.WorldToViewPort(aux, _canvasRect);
+            var viewPoint =  WorldToCanvasHelper.WorldToCanvasPosition(_canvasRect, Camera.main, aux);
 
             behaviour._rectTransform.anchoredPosition = (Vector2)viewPoint;
             // Each label starts half a second (delayBetweenCurriencies) after the previous one, so

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Jalvinix.Common;
-using Jalvinix.Common.Procedural;
 using UnityEngine;
 
 /// <summary>

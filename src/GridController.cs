@@ -1,8 +1,4 @@
 using DG.Tweening;
-using Google.MiniJSON;
-using MiniJSON;
-using NaughtyAttributes;
-using RotaryHeart.Lib.SerializableDictionary;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using DG.Tweening;
-using Google.MiniJSON;
-using MiniJSON;
 using UnityEngine;
 
 /// <summary>

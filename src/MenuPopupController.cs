@@ -1,5 +1,3 @@
-using Jalvinix.Persistence.Analytics.Services;
-using Stores;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

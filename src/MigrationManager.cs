@@ -1,7 +1,6 @@
 using UnityEngine;
 using Newtonsoft.Json;
 using Jalvinix.Common;
-using Jalvinix.Serializer;
 
 public class MigrationManager
 {

@@ -164,7 +164,7 @@ public class NPCOrderPopupController : PopupBaseController
             .Where(x => x.id == config.npc_currency_required_id))
         {
             var newItem = Instantiate(npcRequestItem, RequestGrid, false);
-            newItem.GetComponent<npcRequestItemController>().Init(requiredCurrency);
+            newItem.GetComponent<NPCRequestItemController>().Init(requiredCurrency);
         }
 
         var coin = Singleton<DAO>.Instance.data.Parameters.Currency

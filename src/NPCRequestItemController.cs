@@ -4,7 +4,7 @@ using System.Linq;
 
 // Only NPC
 
-public class npcRequestItemController : MonoBehaviour {
+public class NPCRequestItemController : MonoBehaviour {
 	[SerializeField]
 	private ProgressBarController progressBar;
 	[SerializeField]

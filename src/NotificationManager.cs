@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using VoxelBusters.Common;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.NativePlugins.Internal;
 using System.Collections.Generic;
 using System;
 using System.Runtime.Serialization.Formatters;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using Jalvinix.Common;
 using Newtonsoft.Json;
-using UnityEngine.Networking;
 
 public class PasscodeManager : Singleton<PasscodeManager>
 {

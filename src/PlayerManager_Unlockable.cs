@@ -46,7 +46,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			}
 
 			var playerLevelObj = Singleton<DAO>.Instance.data.Minigame.PlayerLevel.FirstOrDefault(x => x.id == level);
-			if(playerLevelObj!=null && !string.IsNullOrEmpty(playerLevelObj.reward_id)) Singleton<RewardManager>.Instance.RewardPlayer(playerLevelObj.reward_id, null);
+			if(playerLevelObj!=null && !string.IsNullOrEmpty(playerLevelObj.reward_id)) Singleton<RewardManager>.Instance.RewardPlayer(playerLevelObj.reward_id, (Vector3?)null);
 
 			player.unlockedLevel++;
 			player.unlockedIds = unlockedIds;

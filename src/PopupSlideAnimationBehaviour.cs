@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 
 public class PopupSlideAnimationBehaviour : PopupAnimationsBehaviour {
 	[SerializeField] CanvasGroup _overlay;

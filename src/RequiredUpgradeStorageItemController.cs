@@ -1,4 +1,3 @@
-using Logic.Parameters;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -22,7 +22,7 @@ public class RewardsPopupController : PopupBaseController {
 		rewards.ForEach((Reward reward, int index) => {
 			GameObject rewardGO = AssetHelper.InstantiateAsset(rewardPrefab, rewardsContainer, false);
 			rewardGO.GetComponent<RewardItemGenericController>().Init(reward);
-			if (reward.typeEnum == RewardType.currency) {
+			if (reward.typeEnum == RewardTypes.currency) {
 				int oldAmount = PlayerManager.Instance.GetInGameCurrencyAmount(reward.itemId);
 				// Assumes the reward was already credited: old minus quantity gives the pre-reward
 				// amount, e.g. 150 held with a reward of 50 reports 100 as the new value.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VoxelBusters.Common;
 using VoxelBusters.NativePlugins;
 
 public class ShareScreenshotManager : Singleton<ShareScreenshotManager>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Jalvinix.Common;
-using Platform;
 using UnityEngine;
 
 public class SpeedUpManager : Singleton<SpeedUpManager>

@@ -1,5 +1,4 @@
 using Jalvinix.Common;
-using Logic.Parameters;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -110,7 +110,7 @@ public class StoreController : PopupBaseController
             }
             rpc.ShowPopup();
 
-            Singleton<PlayerManager>.Instance.GiveInGameCurrency(iap.givenType, iap.givenAmount, openPopUp: true);
+            Singleton<PlayerManager>.Instance.GiveInGameCurrency(iap.givenType, iap.givenAmount, displayRightAway: true);
         }
 
         // Cleared on success and failure alike so a later callback cannot grant a stale item.

@@ -51,7 +51,7 @@ public class TimerBehaviour : MonoBehaviour
         StartCountdown(whenShouldItFinish, totalTimeInSeconds);
     }
 
-    public void StartCountdown(DateTime whenShouldItFinish, float totalTimeInSeconds, GameObject coroutineHolder = null)
+    public void StartCountdown(DateTime whenShouldItFinish, float totalTimeInSeconds = 0, GameObject coroutineHolder = null)
     {
         this.whenShouldItFinish = whenShouldItFinish;
         this.totalTimeInSeconds = totalTimeInSeconds;

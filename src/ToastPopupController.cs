@@ -1,5 +1,4 @@
 using Jalvinix.Common;
-using Logic.BuildingLogicData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Jalvinix.Common;
-using UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 
-namespace Jalvinix {
     [Serializable]
     public class BaseDAO {
         /// <summary>
@@ -10,4 +9,3 @@ namespace Jalvinix {
             return null;
         }
     }
-}

@@ -61,7 +61,7 @@ namespace Jalvinix.Common {
 			}
 		}
 
-		public static void RemoveAllChildren(Transform parent) {
+		public static void RemoveAllChildren(this Transform parent) {
 			foreach (Transform c in parent) {
 				UnityEngine.Object.Destroy (c.gameObject);
 			}
@@ -342,7 +342,7 @@ namespace Jalvinix.Common {
 			return (T) Enum.Parse(typeof(T), value, true);
 		}
 
-		public static T AddUniqueComponent<T>(GameObject go) where T : Component
+		public static T AddUniqueComponent<T>(this GameObject go) where T : Component
 		{
 			if(go == null)
 				return default(T);
