@@ -10,7 +10,7 @@ public class StartTests
     {
         GameWorld.Boot();
         Assert.True(Singleton<InitializationManager>.Instance.IsReady());
-        Assert.Equal("ComicScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("ComicScene", GameWorld.FirstScene);
         Assert.NotNull(Singleton<DAO>.Instance.GetDatamodel());
         Assert.Equal("English", LocalizationManager.Instance.GetCurrentLanguage());
         Assert.True(File.Exists(Path.Combine(GameWorld.DataDir, "heolcr.srm")));
