@@ -26,6 +26,7 @@ public static class Program
         }
         Directory.CreateDirectory(dataDir);
         EngineHost.PersistentDataPath = dataDir;
+        Console.WriteLine("[host] save file in " + dataDir + ": " + (File.Exists(Path.Combine(dataDir, "heolcr.srm")) ? "found" : "none yet"));
         if (server != null)
         {
             server.Start();
@@ -96,6 +97,8 @@ public static class Program
     static void Report()
     {
         PlayerManager pm = PlayerManager.Instance;
+        Datamodel data = Singleton<DAO>.Instance.GetDatamodel();
+        Console.WriteLine("[host] data model loaded: " + data.Elements.Building.Count + " buildings, " + data.Minigame.PlayerLevel.Count + " levels");
         Console.WriteLine("[host] language: " + LocalizationManager.Instance.GetCurrentLanguage());
         Console.WriteLine("[host] active scene: " + SceneManager.GetActiveScene().name + ", tutorial done: " + pm.IsTutorialDone());
         Console.WriteLine("[host] player " + pm.GetPlayerId() + " level " + pm.GetPlayerLevel() + ", currencies: "
