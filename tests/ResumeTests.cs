@@ -1,23 +1,36 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Newtonsoft.Json;
 using Xunit;
 
 // Progress kept across starts: each start is the host run as its own process on one data folder.
 public class ResumeTests
 {
+    // Runs until the game has left the splash for its first scene, then ends the host's input (it quits and saves).
     static string Start(string dataDir)
     {
-        ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --seconds 8 --data \"" + dataDir + "\"");
+        ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --data \"" + dataDir + "\"");
         psi.RedirectStandardOutput = true;
+        psi.RedirectStandardInput = true;
         psi.Environment["HTTP_PROXY"] = "http://127.0.0.1:9";
         using (Process p = Process.Start(psi))
         {
-            string output = p.StandardOutput.ReadToEnd();
+            StringBuilder output = new StringBuilder();
+            Stopwatch clock = Stopwatch.StartNew();
+            string line;
+            while ((line = p.StandardOutput.ReadLine()) != null && clock.Elapsed.TotalSeconds < 60)
+            {
+                output.AppendLine(line);
+                if (line == "[host] active scene: GridScene" || line == "[host] active scene: ComicScene")
+                    break;
+            }
+            p.StandardInput.Close();
+            output.Append(p.StandardOutput.ReadToEnd());
             p.WaitForExit();
             Assert.Equal(0, p.ExitCode);
-            return output;
+            return output.ToString();
         }
     }
 
