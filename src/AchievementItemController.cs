@@ -71,9 +71,9 @@ public class AchievementItemController : MonoBehaviour
         
         var isFullFilled = selectedAchievement.isFullfilled;
 
-        // Claiming is possible once the achievement is fulfilled; the completed marker follows
-        // isClaimed on its own.
-        claimButton.gameObject.SetActive(isFullFilled);
+        // Claiming is possible once the achievement is fulfilled and until it is claimed; the
+        // completed marker follows isClaimed.
+        claimButton.gameObject.SetActive(isFullFilled && !achievement.isClaimed);
         completedContainer.SetActive(achievement.isClaimed);
     }
 

@@ -31,6 +31,7 @@ public class Bow3InitializationManager : Singleton<Bow3InitializationManager> {
         while (!LocalNotificationManager.Instance.IsReady()) {
             yield return null;
         }
+        _ = Singleton<NotificationManager>.Instance;
 
         while (!TutorialManager.Instance.IsReady()) {
             yield return null;

@@ -13,7 +13,7 @@ public class BuildingBlockedPopupController : PopupBaseController
         // The localized message is formatted with the required level as its {0} argument.
         message.text = string.Format(LocalizationManager.GetLocalizationTextStatic("popup_blocked_building_message"), building.level_needed);
         levelText.text = building.level_needed.ToString();
-        // Every call adds another instance of the asset to the container.
+        Jalvinix.Common.Utils.RemoveAllChildren(assetContainer);
         building.asset_ui.InstantiateAsset(assetContainer, false);
        
         ShowPopup();

@@ -514,6 +514,7 @@ public class BuildingController : MonoBehaviour
         this.snapToGridController.PlaceBuilding();
         PlaceBuildingGO.SetActive(false);
         this.placed = true;
+        Singleton<BuildingManager>.Instance.RegisterNewBuilding(instanceId, this);
         CheckBuildingPhase();
 
         if (building.type == "PRODUCTION" || building.type == "HOUSE")

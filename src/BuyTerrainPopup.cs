@@ -60,13 +60,14 @@ public class BuyTerrainPopup : PopupBaseController
 
         // Subscribed on every Init and removed on hide or disable.
         Singleton<PlayerManager>.Instance.OnChangeInGameCurrency += PlayerManager_Instance_OnChangeInGameCurrency;
+        PlayerManager_Instance_OnChangeInGameCurrency(null, 0, 0);
 
         return this;
     }
 
     private void PlayerManager_Instance_OnChangeInGameCurrency(string currencyName, int oldamount, int newAmount, bool newCurrency = false, Vector3? worldPositionChangeOrigin = null)
     {
-        // The buy button only switches after a currency change; Init itself does not set it.
+        // Init and every currency change switch between the buy and the disabled button.
         buyTerrain.SetActive(Recipe.IsRecipeFulfilled(recipe));
         disabledBuy.SetActive(!buyTerrain.activeSelf);
     }

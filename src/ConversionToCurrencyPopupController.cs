@@ -64,7 +64,7 @@ public class ConversionToCurrencyPopupController : PopupBaseController
             }
         }
 
-        // Whatever the player already holds of each short currency is then spent as well.
+        // The rest of each listed currency is then spent from what the player holds.
         PlayerManager.Instance.TransactionSpendInGameCurrency(currenciesToDeduct);
         if (action != null)
         {
@@ -138,6 +138,11 @@ public class ConversionToCurrencyPopupController : PopupBaseController
         int difference = amountRequired - actualCurrency;
 
         Currency c = DAO.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == currency_id);
+        // Add throws if the same currency is priced twice before the dictionary is reset.
+        if (c != null)
+        {
+            currenciesToDeduct.Add(c.id, Math.Min(actualCurrency, amountRequired));
+        }
         if (c != null && difference > 0)
         {
             // Each currency adds its gem value times the shortfall, e.g. 30 missing at 2 gems each
@@ -146,12 +151,10 @@ public class ConversionToCurrencyPopupController : PopupBaseController
             if (c.id == CurrenciesEnum.COIN.ToString())
             {
                 Conversion co = DAO.Instance.data.Minigame.Conversion.FirstOrDefault(x => difference >= x.min_amount && difference < x.max_amount);
-                // Coins instead take the tier factor for the shortfall range, rounded up.
-                gemCost = (int)Math.Ceiling((double)(difference * co.factor));
+                // Coins also add the tier factor price for the shortfall range, rounded up.
+                gemCost += (int)Math.Ceiling((double)(difference * co.factor));
             }
 
-            // Add throws if the same currency is priced twice before the dictionary is reset.
-            currenciesToDeduct.Add(c.id, actualCurrency);
             GameObject go = AssetHelper.InstantiateAsset<GameObject>(conversionPrefab, grid, false);
             LevelUpElementController element = go.GetComponent<LevelUpElementController>();
             element.Init(c, difference);

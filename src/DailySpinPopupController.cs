@@ -218,8 +218,9 @@ public class DailySpinPopupController : PopupBaseController
         }
 
 
-        //gives the player the reward first and also does the data persistency storing
-        Singleton<RewardManager>.Instance.RewardPlayer(rewardObtained);
+        //gives the player the reward first and also does the data persistency storing; the rewards popup
+        //announces it
+        Singleton<RewardManager>.Instance.RewardPlayer(rewardObtained, null, false);
         Singleton<PlayerManager>.Instance.AddDailySpinDoneToday();
 
 
@@ -337,12 +338,12 @@ public class DailySpinPopupController : PopupBaseController
 
         if (allSpinsDone && timer != null)
         {
-            // The second argument is one day in seconds: 1*24*60*60 = 86400.
-            timer.StartCountdown(Singleton<PlayerManager>.Instance.GetTimeToResetDailySpins(), 1 * 24 * 60 * 60);
             // Removing the handler before adding it stops repeated calls from stacking duplicate
-            // reset handlers.
+            // reset handlers. It goes first, as a reset time already past ends the countdown at once.
             timer.OnTimerReachedZero -= this.ResetDailySpinsTimer;
             timer.OnTimerReachedZero += this.ResetDailySpinsTimer;
+            // The second argument is one day in seconds: 1*24*60*60 = 86400.
+            timer.StartCountdown(Singleton<PlayerManager>.Instance.GetTimeToResetDailySpins(), 1 * 24 * 60 * 60);
         }
     }
 
@@ -366,6 +367,7 @@ public class DailySpinPopupController : PopupBaseController
 
     public void DEBUG_ResetSpins()
     {
+        Singleton<PlayerManager>.Instance.ResetDailySpins();
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 //cuando se suelta el objeto arrastrable en el punto candidato, hacı se producira, la logica es que haya una â€¡rea donde el usuario dropea un item
 //para crearlo, esa area es este script
-public class ItemDropOffAreaController : MonoBehaviour, IPointerEnterHandler
+public class ItemDropOffAreaController : MonoBehaviour, IDropHandler
 {
     #region Events
     public delegate void ItemDropOff(int slot);
@@ -25,23 +25,15 @@ public class ItemDropOffAreaController : MonoBehaviour, IPointerEnterHandler
         this.buildingInstanceId = buildingInstanceId;
     }
 
-    public void OnPointerEnter(PointerEventData eventData)
+    public void OnDrop(PointerEventData eventData)
     {
         var current = ItemDragController.currency;
 
-        // Production starts as soon as the pointer enters during a drag, not only on release.
+        // Production starts when a dragged item is released over the slot.
         if (current != null)
         {
             StartCreatingAnItem();
         }
-    }
-
-    /// <summary>
-    /// No IDropHandler is declared, so the event system does not call this.
-    /// </summary>
-    public void OnDrop(PointerEventData eventData)
-    {
-        StartCreatingAnItem();
     }
 
 

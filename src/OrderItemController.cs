@@ -108,20 +108,53 @@ public class OrderItemController : MonoBehaviour {
 	}
 
 	public void OnRejectOrderTap() {
+		if (selectedOrderData.status != OrderStatus.IDLE) return;
+
+		PopupHelper.OpenSpeedUpPopup("popup_confirm_reject_order_title", "popup_confirm_reject_order_message", null, -1,
+			"popup_confirm_reject_order_cta_text", "UI/UIIconRejectOrder", transform.position,
+			() => RemoveOrder(selectedOrderData, false), "popup_confirm_reject_order_button_bottom_text");
 	}
 
 	public void OnShipOrderTap() {
+		if (selectedOrderData.status != OrderStatus.IDLE) return;
+
+		if (selectedOrder.isFullfilled) CompleteOrder();
+		else CompleteOrderForced();
 	}
 
 	private void CompleteOrder() {
+		Singleton<PlayerManager>.Instance.CompleteOrder(selectedOrder, ObtainBoost());
+		RemoveOrder(selectedOrderData, true);
 	}
 
+	// The short requirements are paid with gems in the conversion window, the others when the order ships.
 	private void CompleteOrderForced() {
+		Dictionary<string, int> requirements = Singleton<DAO>.Instance.data.Orders.OrderRequirement.Where(x => x.id == selectedOrder.requirementsId && !Singleton<PlayerManager>.Instance.CheckIfEnoughCurrency(x.currencyId, x.amount)).ToDictionary(x => x.currencyId, x => x.amount);
+		GameUtils.OpenConversionWindowWithConversionAndCurrencies(requirements, () => {
+			Singleton<PlayerManager>.Instance.CompleteOrder(selectedOrder, ObtainBoost(), true);
+			RemoveOrder(selectedOrderData, true);
+		});
+	}
+
+	// The ad boost the reward cards show is the one the rewards get.
+	private Boost ObtainBoost() {
+		if (!Singleton<PlayerManager>.Instance.IsBoostRunning(BoostTypes.AD_ORDER_BOOST.ToString())) return null;
+		return Singleton<DAO>.Instance.data.Minigame.Boost.FirstOrDefault(x => x.id == BoostTypes.AD_ORDER_BOOST.ToString());
 	}
 
 	private void RemoveOrder(OrderData orderData, bool completed) {
+		Singleton<PlayerManager>.Instance.UpdateOrderStatus(orderData.orderId, completed ? OrderStatus.COMPLETED : OrderStatus.REJECTED);
+		onClearedOrder?.Invoke(orderData, completed);
 	}
 
+	// Skips the cooldown for the gem price of the time left, and a new order takes this card's place.
 	public void OnForceGetNewOrder() {
+		int cost = Singleton<SpeedUpManager>.Instance.GetCost(timerElement.remainingTimeSpan.TotalSeconds, "CURRENCY");
+		if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(selectedOrder.accelerates_with_currency, cost)) {
+			Utils.OpenStore();
+			return;
+		}
+		Singleton<PlayerManager>.Instance.ForceRemoveOrder(selectedOrderData);
+		onClearedOrder?.Invoke(selectedOrderData, false);
 	}
 }

@@ -190,8 +190,8 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	}
 	public void AddBuildingStoredCount(string buildingId, int amountToAdd = 1)
 	{
-		// A negative change to an entry that does not exist is ignored, so stored counts never
-		// start below zero.
+		// A negative change is ignored when nothing is stored (a paid copy being placed), so stored
+		// counts never go below zero.
 		if(player.buildingStoredCount == null || !player.buildingStoredCount.ContainsKey(buildingId)) 
 		{
 			if(amountToAdd < 0) return;
@@ -199,6 +199,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			if(player.buildingStoredCount == null) player.buildingStoredCount = new Dictionary<string, int>();
 			player.buildingStoredCount.Add(buildingId, 0);
 		}
+		if(player.buildingStoredCount[buildingId] + amountToAdd < 0) return;
 		player.buildingStoredCount[buildingId]+=amountToAdd;
 		SavePlayer();
 	}
@@ -383,7 +384,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// </summary>
 	public void EnsureDailySpins(bool force = false)
 	{
-		if(player.timeToResetDailySpin == DateTime.MinValue || force)
+		if(player.timeToResetDailySpin <= DateTime.Now || force)
 		{
 			var date = DateTime.Now.AddDays(1);
 			player.timeToResetDailySpin = new DateTime(date.Year, date.Month, date.Day, 0,0,0);
@@ -710,7 +711,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 		{
 			player.npcConfig[buildingId].prizes.AddRange(Singleton<RewardManager>.Instance.GetAmountOfRewards(config.reward_id,amountOfReward));
 		}
-		
+		SavePlayer();
 	}
 
 	public NPCData GetNPCBuilding(Building building)
@@ -738,6 +739,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 		if(!player.npcConfig.ContainsKey(buildingId)) return;
 		// Setting the end to just after MinValue makes the adventure count as finished at once.
 		player.npcConfig[buildingId].whenToOpen = DateTime.MinValue.AddSeconds(1);
+		SavePlayer();
 	}
 	public void CollectNPCLoot(string buildingId)
 	{
@@ -748,6 +750,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 		// carries on.
 		player.npcConfig[buildingId] = new NPCData();
 		player.npcConfig[buildingId].counter = counter;
+		SavePlayer();
 	}
 	public Dictionary<string, NPCData> GetAllNPCHouses()
 	{

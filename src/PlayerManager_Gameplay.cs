@@ -150,6 +150,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	public void AddUsedPasscode(string passcode)
 	{
 		player.passcodesEarned.Add(passcode);
+		SavePlayer();
 	}
 	
 	public bool IsCodeUsed(string code)

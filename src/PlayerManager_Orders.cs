@@ -304,6 +304,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			{
 				int oldValue = player.storage[storageId].storageConfig.amount;
 				player.storage[storageId].storageConfig = storage;
+				SavePlayer();
 				int newValue = player.storage[storageId].storageConfig.amount;
 				AnalyticsManager.StorageUpgraded(storageId, player.storage[storageId].storageConfig.level);
 				if(OnStorageChange != null) OnStorageChange(newValue, oldValue, storageId);

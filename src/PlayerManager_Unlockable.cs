@@ -30,8 +30,8 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	}
 
 	/// <summary>
-	/// Replacing unlockedIds with the table list drops any duplicate copies that had been added,
-	/// and unlockedLevel rises by one whatever the level argument is.
+	/// Replacing unlockedIds with the table list drops any duplicate copies that had been added.
+	/// The level reward is granted only when the level was not unlocked before.
 	/// </summary>
 	public void UnlockAllThingsForLevel(int level, bool inform = true, bool force = false)
 	{
@@ -46,9 +46,9 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			}
 
 			var playerLevelObj = Singleton<DAO>.Instance.data.Minigame.PlayerLevel.FirstOrDefault(x => x.id == level);
-			if(playerLevelObj!=null && !string.IsNullOrEmpty(playerLevelObj.reward_id)) Singleton<RewardManager>.Instance.RewardPlayer(playerLevelObj.reward_id, (Vector3?)null);
+			if(player.unlockedLevel<level && playerLevelObj!=null && !string.IsNullOrEmpty(playerLevelObj.reward_id)) Singleton<RewardManager>.Instance.RewardPlayer(playerLevelObj.reward_id, (Vector3?)null);
 
-			player.unlockedLevel++;
+			player.unlockedLevel = level;
 			player.unlockedIds = unlockedIds;
 			SavePlayer();
 		}

@@ -144,6 +144,7 @@ public class SimpleOrdersPopupController : PopupBaseController {
 	/// </summary>
 	public void Init() {
 		availableOrders = PlayerManager.Instance.RefreshCurrentOrders();
+		if (!availableOrders.Contains(selectedOrderData)) selectedOrderData = null;
 		simpleOrderItems.Clear();
 		Utils.RemoveAllChildren(ordersContainer.transform);
 
@@ -303,13 +304,12 @@ public class SimpleOrdersPopupController : PopupBaseController {
 		//If order have already been fulfilled => complete it
 		if (!selectedOrder.isFullfilled) {
 			//Call currency exchange window with correct values
-			OrderRequirement orderRequirements = DAO.Instance.data.Orders.OrderRequirement.FirstOrDefault(x => x.id == selectedOrder.requirementsId);
-			if (orderRequirements != null) {
-				GameUtils.OpenConversionWindowWithoutTable(orderRequirements.currencyId, orderRequirements.amount, () =>
-				{
-					CompleteOrder(true);
-				});
-			}
+			// Only the short requirements go to the window; CompleteOrder pays the others.
+			Dictionary<string, int> orderRequirements = DAO.Instance.data.Orders.OrderRequirement.Where(x => x.id == selectedOrder.requirementsId && !PlayerManager.Instance.CheckIfEnoughCurrency(x.currencyId, x.amount)).ToDictionary(x => x.currencyId, x => x.amount);
+			GameUtils.OpenConversionWindowWithConversionAndCurrencies(orderRequirements, () =>
+			{
+				CompleteOrder(true);
+			});
 			return;
 		}
 		CompleteOrder();

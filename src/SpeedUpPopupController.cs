@@ -105,7 +105,7 @@ public class SpeedUpPopupController : PopupBaseController {
 		if (onYesButtonTap != null) {
 			onYesButtonTap();
 		}
-		ToggleVisibility();
+		HidePopup();
 	}
 
 	#endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Jalvinix.Common;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +12,7 @@ public class TimerBehaviour : MonoBehaviour
 
     private float totalTimeInSeconds;
     private MonoBehaviour coroutineHolder;
+    private Coroutine countdown;
     /// <summary>
     /// MinValue makes a timer that was never started read as finished.
     /// </summary>
@@ -55,6 +55,9 @@ public class TimerBehaviour : MonoBehaviour
     {
         this.whenShouldItFinish = whenShouldItFinish;
         this.totalTimeInSeconds = totalTimeInSeconds;
+        if (countdown != null) {
+            StopTimer();
+        }
 
         if (coroutineHolder == null) {
             // The coroutine runs on another object, so it keeps ticking while this one is
@@ -64,13 +67,13 @@ public class TimerBehaviour : MonoBehaviour
             this.coroutineHolder = coroutineHolder.GetComponent<MonoBehaviour>();
         }
 
-        this.coroutineHolder.StartCoroutine(ManageCountdown());
+        countdown = this.coroutineHolder.StartCoroutine(ManageCountdown());
     }
 
     public void StopTimer()
     {
-        // Stops every coroutine on the holder, which may be the shared main game controller.
-        coroutineHolder.StopAllCoroutines();
+        // Stops only this timer's countdown; the holder may be shared by other countdowns.
+        coroutineHolder.StopCoroutine(countdown);
     }
 
     public void SetTimerText(string initialText)

@@ -112,4 +112,9 @@ namespace UnityEngine.EventSystems
     {
         void OnEndDrag(PointerEventData eventData);
     }
+
+    public interface IDropHandler : IEventSystemHandler
+    {
+        void OnDrop(PointerEventData eventData);
+    }
 }

@@ -86,9 +86,12 @@ namespace VoxelBusters.NativePlugins
         // Not part of the plug-in: the scheduled local notifications (id, notification), for tests to read.
         public readonly List<KeyValuePair<string, CrossPlatformNotification>> ScheduledNotifications = new List<KeyValuePair<string, CrossPlatformNotification>>();
         private int lastId;
+        // Not part of the plug-in: the types the game registered (asked the user for).
+        public NotificationType RegisteredTypes { get; private set; }
 
         public void RegisterNotificationTypes(NotificationType _notificationTypes)
         {
+            RegisteredTypes = _notificationTypes;
             Debug.Log("[Notifications stand-in] registered types " + _notificationTypes);
         }
 

@@ -34,9 +34,10 @@ namespace UnityEngine
             return m_Destroyed ? "null" : name + " (" + GetType().FullName + ")";
         }
 
+        // A component made with `new` (on no GameObject) has no engine object behind it: it compares equal to null.
         static bool Dead(Object o)
         {
-            return (object)o == null || o.m_Destroyed;
+            return (object)o == null || o.m_Destroyed || (o is Component && (object)((Component)o).m_GameObject == null);
         }
 
         public static bool operator ==(Object x, Object y)
