@@ -23,8 +23,7 @@ public static class BuildingsScene
         }
         Popup<BuyTerrainPopup>("BuyTerrainPopup", (p, t) => Set(Wire(p, t, "grid", "buyTerrain", "disabledBuy"), "prefabItem", RequiredRow()));
         Popup<BuildingBlockedPopupController>("BuildBlockedPopup", (p, t) => Wire(p, t, "message", "assetContainer", "levelText"));
-        PopupManager.Instance.CloseAllPopups();
-        EngineHost.RunFor(0.5f);
+        CloseAll();
         return grid;
     }
 

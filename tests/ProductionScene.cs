@@ -14,8 +14,7 @@ public static class ProductionScene
         // The player has met the production currencies (their first-time announcement is closed below).
         foreach (string c in new[] { "WOOD", "PAINT", "TOY_CAR" })
             Player.GiveInGameCurrency(c, 0);
-        PopupManager.Instance.CloseAllPopups();
-        EngineHost.Run(10);
+        CloseAll();
         Popup<BuyStoragePopupController>("BuyStoragePopup", (p, t) => Set(Wire(p, t, "grid", "expandStorageDescription", "disabledButton",
             "NormalButton", "MaxUpgradeButton"), "currencyRequired", RequiredRow()));
         Popup<StorageAskForExpandPopupController>("StorageAskForExpandPopup");
@@ -107,8 +106,7 @@ public static class ProductionScene
         EngineHost.Run(2);
         if (!pm.IsThisUnlocked("TOY_CAR"))
             pm.AddPlayerExperience(PlayerLevel.GetBaseExperienceForLevel(2) - pm.GetPlayerExperience());
-        PopupManager.Instance.CloseAllPopups();
-        EngineHost.Run(10);
+        CloseAll();
         Xunit.Assert.True(pm.IsThisUnlocked("TOY_CAR"));
     }
 }

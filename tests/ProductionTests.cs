@@ -120,7 +120,7 @@ public class ProductionTests
         EngineHost.Run(3);
         ProductionScene.Shown<BuyStoragePopupController>("BuyStoragePopup");
         pm.SpendInGameCurrency("WOOD", room);
-        PopupManager.Instance.CloseAllPopups();
+        GameWorld.CloseAll();
     }
 
     // The upgrade needs 100 coins and 3 paint; the player holds 1 paint and buys the other 2 with gems.
@@ -155,7 +155,7 @@ public class ProductionTests
         GenericInfoPopupController info = ProductionScene.Shown<GenericInfoPopupController>("GenericInfoPopup");
         Assert.Equal(string.Format(LocalizationManager.GetLocalizationTextStatic("buy_storage_popup_info_message"), capacity, 60),
             GameWorld.Get<Text>(info, "message").text);
-        PopupManager.Instance.CloseAllPopups();
+        GameWorld.CloseAll();
     }
 
     [Fact]

@@ -52,12 +52,7 @@ public static class ProgressScene
     {
         if (SceneManager.GetActiveScene().name != "GridScene")
             return;
-        // What the test left open closes (a level-up closing asks for a rating, closed in turn).
-        for (int i = 0; i < 2; i++)
-        {
-            PopupManager.Instance.CloseAllPopups();
-            EngineHost.RunFor(0.5f);
-        }
+        CloseAll();
         foreach (string name in new[] { "NewCurrencyPopup", "ToastPopup" })
             UnityEngine.Object.Destroy(PopupManager.Instance.GetPopup(name));
         UnityEngine.Object.Destroy(hud);

@@ -284,8 +284,7 @@ public class ProgressTests : IDisposable
         InGameNotificationBubbleProxy bubble = Get<InGameNotificationBubbleProxy>(list, "inGameNotificationProxy");
         Assert.Equal(pm.GetAchievementsAchieved().Count.ToString(), bubble.inGameNotificationBubbleGO.GetComponent<Text>().text);
 
-        PopupManager.Instance.CloseAllPopups();
-        EngineHost.RunFor(0.5f);
+        CloseAll();
         Tap(house);
         Assert.True(Shown(list));
         GameObject rows = Get<GameObject>(list, "achievementsContainer");

@@ -235,8 +235,7 @@ public class ServicesTests
         if (pm.GetPlayerLevel() < 2) // level 2 unlocks no building, so the other areas' counts stay as they are
         {
             pm.AddPlayerExperience(DAO.Instance.data.Minigame.PlayerLevel.First(l => l.id == 2).exp_required - pm.GetPlayerExperience());
-            PopupManager.Instance.CloseAllPopups();
-            EngineHost.RunFor(0.5f);
+            CloseAll();
             Assert.Equal(pm.GetInGameCurrencyAmount("GEM"), Analytics.SentEvents.Last(e => e.Key == "LEVEL_2_REACHED").Value["gems"]);
         }
         var sent = Analytics.SentEvents.Last(e => e.Key == "LEVEL_" + pm.GetPlayerLevel() + "_REACHED");

@@ -156,8 +156,7 @@ public class SettingsTests
     public void TheBackKeyHidesTheTopPopupOrAsksToQuitAndQuittingSaves()
     {
         Scene();
-        PopupManager.Instance.CloseAllPopups();
-        EngineHost.RunFor(0.3f);
+        CloseAll();
         QuitPopupController quit = Popup<QuitPopupController>("QuitPopup");
         GenericInfoPopupController info = Popup<GenericInfoPopupController>("GenericInfoPopup");
         info.Init("Title", "Message");
