@@ -87,7 +87,7 @@ public class PopupBuyLimitedOffer : PopupBaseController {
     Singleton<IAPController>.Instance.BuyConsumable(item.id, (IAPResponse resp) => {
       if (resp.response) {
         if (!string.IsNullOrEmpty(item.reward_id)) {
-          Singleton<RewardManager>.Instance.RewardPlayer(item.reward_id);
+          Singleton<RewardManager>.Instance.RewardPlayer(item.reward_id, null, false);
           Singleton<RewardManager>.Instance.DisplayRewards(Reward.GetRewardsById(item.reward_id));
         } else {
           Singleton<PlayerManager>.Instance.GiveInGameCurrency(item.givenType, item.givenAmount);

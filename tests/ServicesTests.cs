@@ -109,8 +109,13 @@ public class ServicesTests
         Assert.Equal(coins, pm.GetInGameCurrencyAmount("COIN"));
         Assert.True(button.activeSelf);
 
+        int coinAnnouncements = 0;
+        PlayerManager.ChangeInGameCurrency count = (c, o, n, isNew, at) => { if (c == "COIN") coinAnnouncements++; };
+        pm.OnChangeInGameCurrency += count;
         StandInStore.PayNextPurchase = true;
         offer.BuyOffer();
+        pm.OnChangeInGameCurrency -= count;
+        Assert.Equal(1, coinAnnouncements); // the rewards popup announces the coins, once
         Assert.True(Saved().starterPackBought);
         Assert.Equal(coins + 500, pm.GetInGameCurrencyAmount("COIN"));
         Assert.Equal(gems + 20, pm.GetInGameCurrencyAmount("GEM"));
