@@ -29,6 +29,7 @@ public static class ProgressScene
     public static void Hud()
     {
         Grid();
+        CloseAll(); // what an earlier (failed) test left open
         Popup<CurrenciesPopupController>("CurrenciesPopup", (p, t) => Set(Wire(p, t, "grid"), "currencyItem",
             Prefab<CurrencyController>("CurrencyRow", "currencyPosition", "currencyAmount").gameObject));
         Popup<NewCurrencyAcquiredPopup>("NewCurrencyPopup", (p, t) => Wire(p, t, "Image", "title", "description"));
