@@ -113,9 +113,9 @@ public class DragCameraController : MonoBehaviour {
 		Vector3 current_position = Camera.main.ScreenToWorldPoint(this.current_position);
 		Vector3 hit_position = Camera.main.ScreenToWorldPoint(this.hit_position);
 
-        // draggingCamera is set while the pointer is within 0.2 world units of the press point; it
-        // is cleared only on release.
-        if(Jalvinix.Common.Utils.EpsilonVector3(current_position, hit_position,new Vector3(0.2f,0.2f,0)))   
+        // draggingCamera is set once the pointer has moved 0.2 world units from the press point on
+        // either axis; it is cleared only on release.
+        if(Jalvinix.Common.Utils.EpsilonVector3Any(current_position, hit_position,new Vector3(0.2f,0.2f,0)))   
         {
             draggingCamera = true;
         }

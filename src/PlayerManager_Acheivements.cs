@@ -24,7 +24,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 		
 		if(!bIsRunning) SetTimeInTheFuture();
 		
-		return bIsRunning;
+		return player.starterPackStartTime < DateTime.Now && player.starterPackEndTime > DateTime.Now;
 	}
 	/// <summary>
 	/// Runs only once per offer: it returns early when the offer is disabled, still locked, already

@@ -42,9 +42,6 @@ public class SettingsPopupController : PopupBaseController {
 		sfxToggle.isOn = PlayerPrefs.GetString("sfxOn", "True") == "True";
 		localNotificationToggle.isOn = PlayerPrefs.GetString("localNotification", "True") == "True";
 
-		userId.text = string.Format(LocalizationManager.Instance.GetLocalizationText("popup_settings_uuid"), SystemInfo.deviceUniqueIdentifier);
-		gameVersion.text = string.Format(LocalizationManager.Instance.GetLocalizationText("popup_settings_game_version"), Application.version);
-
 		// Default language buttons settings
 		OnLanguageSelected(LocalizationManager.Instance.GetCurrentLanguage(), true);
 
@@ -109,6 +106,8 @@ public class SettingsPopupController : PopupBaseController {
 			Utils.RemoveAllChildren(flag);
 			AssetHelper.InstantiateAsset(lang.flagPath, flag, false);
 			langName.text = LocalizationManager.GetLocalizationTextStatic(lang.localization_key);
+			userId.text = string.Format(LocalizationManager.Instance.GetLocalizationText("popup_settings_uuid"), SystemInfo.deviceUniqueIdentifier);
+			gameVersion.text = string.Format(LocalizationManager.Instance.GetLocalizationText("popup_settings_game_version"), Application.version);
 
 		}
 	}

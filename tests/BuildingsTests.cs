@@ -56,6 +56,14 @@ public class BuildingsTests
         Assert.Equal(4f, cam.transform.position.y, 3);
         Input.SetMouseButton(0, false);
         EngineHost.Run(1);
+        Input.SetMouseButton(0, true);
+        EngineHost.Run(1);
+        Input.mousePosition = new Vector3(540, 960 + 4 * unit, 0); // a pan along x only: no building opens under the finger
+        EngineHost.Run(1);
+        Assert.Equal(new Vector3(5, 4, cam.transform.position.z), cam.transform.position);
+        Assert.False(Buildings()[0].CanBeInteracted());
+        Input.SetMouseButton(0, false);
+        EngineHost.Run(1);
 
         for (int i = 0; i < 8; i++)
         {

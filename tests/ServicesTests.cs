@@ -87,6 +87,8 @@ public class ServicesTests
         Assert.False(pm.IsStarterPackAvailable());
         Assert.Equal(ended.AddDays(2), data.starterPackStartTime);
         Assert.Equal(ended.AddDays(3), data.starterPackEndTime);
+        data.starterPackEndTime = DateTime.Now.AddHours(-49); // ended over the cooldown ago: the new window already runs
+        Assert.True(pm.IsStarterPackAvailable());
         data.starterPackStartTime = start;
         data.starterPackEndTime = end;
 

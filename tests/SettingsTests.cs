@@ -127,6 +127,8 @@ public class SettingsTests
             Assert.Equal("Spanish", LocalizationManager.Instance.GetCurrentLanguage());
             Assert.Equal("Jugador: {0}", LocalizationManager.Instance.GetLocalizationText("popup_settings_uuid"));
             Assert.Equal("Español", Get<Text>(s, "langName").text);
+            Assert.Equal("Jugador: " + SystemInfo.deviceUniqueIdentifier, Get<Text>(s, "userId").text);
+            Assert.Equal("Versión " + Application.version, Get<Text>(s, "gameVersion").text);
             Assert.Equal(new[] { "Inglés", "Español" }, entries.Select(name));
 
             // A new start of the game on a phone holding the same PlayerPrefs.
