@@ -139,7 +139,7 @@ public class ConversionToCurrencyPopupController : PopupBaseController
 
         Currency c = DAO.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == currency_id);
         // Add throws if the same currency is priced twice before the dictionary is reset.
-        if (c != null)
+        if (c != null && actualCurrency > 0)
         {
             currenciesToDeduct.Add(c.id, Math.Min(actualCurrency, amountRequired));
         }

@@ -155,8 +155,7 @@ public class NPCOrderPopupController : PopupBaseController
         descriptionIdle.text = Singleton<LocalizationManager>.Instance.GetLocalizationText(config.message_key);
         buildingName.text = Singleton<LocalizationManager>.Instance.GetLocalizationText(building.building_name);
 
-        // The toy icon is added without clearing toyTransform, so each reopen in idle adds another
-        // copy.
+        toyTransform.RemoveAllChildren();
         AssetHelper.InstantiateAsset(toy.asset_ui, toyTransform, false);
 
         RequestGrid.RemoveAllChildren();

@@ -59,6 +59,7 @@ public class OrderItemController : MonoBehaviour {
 		if (orderData.status != OrderStatus.IDLE) {
 			float trueTimeInSeconds = orderData.status == OrderStatus.COMPLETED ? order.secondsForNextOrderOnComplete : order.secondsForNextOrderOnReject;
 			timerElement.StartCountdown(orderData.whenShouldDie, trueTimeInSeconds);
+			unlockOrderPrice.text = Singleton<SpeedUpManager>.Instance.GetCost(timerElement.remainingTimeSpan.TotalSeconds, "CURRENCY").ToString();
 			// The handler is added on each Init without removal, so reusing a card adds another
 			// callback.
 			timerElement.OnTimerReachedZero += () => {
@@ -150,11 +151,15 @@ public class OrderItemController : MonoBehaviour {
 	// Skips the cooldown for the gem price of the time left, and a new order takes this card's place.
 	public void OnForceGetNewOrder() {
 		int cost = Singleton<SpeedUpManager>.Instance.GetCost(timerElement.remainingTimeSpan.TotalSeconds, "CURRENCY");
-		if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(selectedOrder.accelerates_with_currency, cost)) {
-			Utils.OpenStore();
-			return;
-		}
-		Singleton<PlayerManager>.Instance.ForceRemoveOrder(selectedOrderData);
-		onClearedOrder?.Invoke(selectedOrderData, false);
+		unlockOrderPrice.text = cost.ToString();
+		Currency curr = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == selectedOrder.accelerates_with_currency);
+		PopupHelper.OpenSpeedUpPopup("order_speed_up_action_title", "order_speed_up_action_description", curr, cost, "order_speed_up_button_get_new_order_cta_text", string.Empty, transform.position, () => {
+			if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(selectedOrder.accelerates_with_currency, cost)) {
+				Utils.OpenStore();
+				return;
+			}
+			Singleton<PlayerManager>.Instance.ForceRemoveOrder(selectedOrderData);
+			onClearedOrder?.Invoke(selectedOrderData, false);
+		});
 	}
 }

@@ -309,6 +309,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// </summary>
 	public void MoveToCapacitySlot(string buildingInstanceId, int slotIndex, bool forced = false)
 	{
+		if(string.IsNullOrEmpty(player.buildingInstances[buildingInstanceId].slots[slotIndex].item_id)) return;
 		player.buildingInstances[buildingInstanceId].capacitySlots.Add(player.buildingInstances[buildingInstanceId].slots[slotIndex].item_id);
 		ClearSlot(buildingInstanceId,slotIndex, forced);
 		if(OnCapacityBuildingChange!=null) OnCapacityBuildingChange(buildingInstanceId,player.buildingInstances[buildingInstanceId].capacitySlots);

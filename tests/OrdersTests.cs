@@ -116,6 +116,7 @@ public class OrdersTests
         SimpleOrdersPopupController popup = OpenOrders();
         List<OrderData> orders = P.PeekCurrentOrders();
         Assert.Equal(Order.GetAvailabeAmountOfOrders(), orders.Count);
+        Assert.All(DAO.Instance.data.Minigame.PlayerLevel, l => Assert.Equal(l.id, OrdersPerLevel.GetOrdersPerLevelByPlayerLevel(l.id).level));
         int i = FirstOpen();
         OrderData data = orders[i];
         Give(Reqs(data));
@@ -225,7 +226,11 @@ public class OrdersTests
         P.GiveInGameCurrency("GEM", 10);
         int gems = Amount("GEM");
         int cost = SpeedUpManager.Instance.GetCost((rejected.whenShouldDie - DateTime.Now).TotalSeconds, "CURRENCY");
+        Assert.Equal(cost.ToString(), Get<Text>(Card<OrderItemController>(board, j), "unlockOrderPrice").text);
         Card<OrderItemController>(board, j).OnForceGetNewOrder();
+        Assert.Equal(gems, Amount("GEM"));
+        Assert.Equal(cost.ToString(), Get<Text>(SpeedUp(), "speedUpCostText").text);
+        SpeedUp().OnYesButtonTap();
         Assert.Equal(gems - cost, Amount("GEM"));
         Assert.DoesNotContain(rejected, P.PeekCurrentOrders());
         Assert.Equal(Open, P.PeekCurrentOrders()[j].status);
@@ -269,6 +274,8 @@ public class OrdersTests
         Assert.Equal(trips, P.GetAllNPCHouses()[House.building_id].counter);
         Assert.Equal(DateTime.MinValue, Saved().npcConfig[House.building_id].whenToOpen);
         Assert.True(Shows(popup, "idle"));
+        EngineHost.Run(1);
+        Assert.Equal(1, Get<Transform>(popup, "toyTransform").childCount);
         Close(popup);
     }
 

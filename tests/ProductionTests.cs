@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -37,7 +38,8 @@ public class ProductionTests
         return GameWorld.Get<Text>(GameWorld.Get<PayButtonController>(conversion, "pbc"), "value").text;
     }
 
-    // The pointer passes over slot 0 on its way to slot 1: only the release starts an item.
+    // The pointer passes over slot 0 on its way to slot 1: only the release starts an item. The player closes the popup
+    // (the building's countdown starts) and reopens it 0.5 s later: both countdowns end once the wood is done.
     [Fact]
     public void OneDragOverTwoSawmillSlotsStartsOneItemThatEndsInTheBuildingsProducts()
     {
@@ -52,7 +54,13 @@ public class ProductionTests
         Assert.Null(slots[1].item_id);
         Assert.Equal(produced + 1, pm.GetActionCounter(ActionType.PRODUCE, "WOOD"));
 
-        slots[0].openTime = DateTime.Now.AddSeconds(-1);
+        DateTime done = slots[0].openTime = DateTime.Now.AddSeconds(1);
+        CloseIncubator();
+        EngineHost.RunFor(0.5f);
+        GameWorld.Tap(bc);
+        while (DateTime.Now < done)
+            Thread.Sleep(20);
+        EngineHost.RunFor(1f);
         CloseIncubator();
         Assert.Equal(new[] { "WOOD" }, GameWorld.Saved().buildingInstances[id].capacitySlots);
         Assert.Null(slots[0].item_id);
@@ -211,15 +219,25 @@ public class ProductionTests
     }
 
     // An NPC fee short of wood and coins: wood at its gem value plus coins at their tier's factor (0.1 up to 100).
+    // The coins were never held (no entry, as in a new save): paying still spends the wood held.
     [Fact]
     public void TheGemPriceAddsTheCoinTierPriceToTheOtherShortCurrencies()
     {
-        Dictionary<string, int> fee = new Dictionary<string, int> { { "WOOD", Amount("WOOD") + 2 }, { "COIN", Amount("COIN") + 30 } };
-        GameUtils.OpenConversionWindowWithConversionAndCurrencies(fee, () => { });
+        int coins = Amount("COIN"), ran = 0;
+        pm.player.inGameCurrency.Remove("COIN");
+        pm.GiveInGameCurrency("WOOD", 3);
+        pm.GiveInGameCurrency("GEM", 5);
+        int gems = Amount("GEM");
+        Dictionary<string, int> fee = new Dictionary<string, int> { { "WOOD", Amount("WOOD") + 2 }, { "COIN", 30 } };
+        GameUtils.OpenConversionWindowWithConversionAndCurrencies(fee, () => ran++);
         EngineHost.Run(3);
         ConversionToCurrencyPopupController conversion = ProductionScene.Shown<ConversionToCurrencyPopupController>("ConversionToCurrencyPopup");
         Assert.Equal("5", Price(conversion));
-        conversion.HidePopup();
+        conversion.PayTheDifference();
         EngineHost.Run(10);
+        pm.player.inGameCurrency["COIN"] = coins;
+        Assert.Equal(1, ran);
+        Assert.Equal(gems - 5, Amount("GEM"));
+        Assert.Equal(0, Amount("WOOD"));
     }
 }
