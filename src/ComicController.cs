@@ -49,7 +49,7 @@ public class ComicController : MonoBehaviour {
 	{
 		// Taps count only while the animator rests in "Wait1", so taps during a slide transition
 		// are ignored instead of skipping ahead.
-		if (!this.anim.GetCurrentAnimatorStateInfo(0).IsName ("Wait1")) {
+		if (transitionCalled || !this.anim.GetCurrentAnimatorStateInfo(0).IsName ("Wait1")) {
 			return;
 		}	
 

@@ -33,6 +33,7 @@ public class ProgressTests : IDisposable
     {
         Comic();
         Assert.Equal("GridScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(new[] { "GridScene" }, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
         for (int i = 1; i <= 3; i++)
             Assert.Equal(Text("INTRO_COMIC_SLIDE_" + i), Get<Text>(GameWorld.Comic, "text" + i).text);
         Assert.Equal("music_01", ComicMusic.clip.name);
@@ -64,10 +65,12 @@ public class ProgressTests : IDisposable
         tutorial.HidePopup();
         EngineHost.RunFor(0.5f);
         Tap(sawmill);
-        // Opening it runs step 4 (MESSAGE) and the last step (END): the tutorial is done.
+        // Opening it runs step 4 (MESSAGE), steps 5-10 (SPAWN_BUILDING) that put the rest of the starting grid on the
+        // map, and the last step (END): the tutorial is done and every building of the player's grid is on the map.
         Assert.Equal(BuildingPhase.OPERATIVE, BuildingHelper.GetBuildingPhase(sawmill.GetBuildingId()));
         Assert.Equal(Text("tutorial_done_title"), Get<Text>(tutorial, "title").text);
-        Assert.Equal(5, pm.GetTutorialStep());
+        Assert.Equal(11, pm.GetTutorialStep());
+        Assert.All(pm.GetAllBuildingData().Keys, id => Assert.True(BuildingManager.Instance.GetBuildingController(id) != null, pm.GetBuildingData(id).building_id));
         Assert.True(pm.IsTutorialDone());
         Assert.Contains(Analytics.SentEvents, e => e.Key == "tutorial_complete");
         tutorial.HidePopup();
