@@ -329,6 +329,7 @@ public class DailySpinPopupController : PopupBaseController
     /// </summary>
     private void CheckWhatToDisplay()
     {
+        Singleton<PlayerManager>.Instance.EnsureDailySpins();
         UpdateRewardsToDisplay();
         freeButtonGO.SetActive(DailySpinHelper.IsNormalDailySpin());
         adButtonGO.SetActive(DailySpinHelper.IsAdDailySpin());

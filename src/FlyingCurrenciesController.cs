@@ -91,15 +91,15 @@ public class FlyingCurrenciesController : MonoBehaviour {
     private void PlayerManager_OnChangePlayerExperience(long newExperience, long deltaExperience, int level, bool changedMyLevel, Vector3? worldPositionChangeOrigin = default(Vector3?))
     {
         // At most maxAmountOfCurrencies icons fly. Example: delta 25 with a max of 10 gives 10
-        // icons carrying 2 points each. Integer division drops the remainder of 5, and a negative
-        // delta flies none.
+        // icons carrying 2 points each, the last one also the remainder of 5; a negative delta
+        // flies none.
         int cappedDelta = Mathf.Min((int)deltaExperience, maxAmountOfCurrencies);
         int tempNewAmount = (int)newExperience - (int)deltaExperience;
         int expPerTick = cappedDelta != 0 ? (int)deltaExperience / cappedDelta : 0;
 
         for (int i = 0; i < cappedDelta; i++)
         {
-            StartCoroutine(FlyingCurrencies(i, "EXP", tempNewAmount, expPerTick, worldPositionChangeOrigin));
+            StartCoroutine(FlyingCurrencies(i, "EXP", tempNewAmount, i == cappedDelta - 1 ? expPerTick + (int)deltaExperience % cappedDelta : expPerTick, worldPositionChangeOrigin));
             tempNewAmount += expPerTick;
         }
     }

@@ -38,6 +38,7 @@ public class RateUsPopupController : PopupBaseController
         // Matches by GameObject name, so the level-up popup must keep the name "LevelUpPopup".
         if (!isShowing
             && gameObject.name == $"LevelUpPopup"
+            && !Singleton<PlayerManager>.Instance.userRatedUs()
             && changedLevel)
         {
             ShowPopup();
@@ -50,6 +51,7 @@ public class RateUsPopupController : PopupBaseController
     public void OpenAppStore() 
 	{
 		Utils.RateUs();
+		Singleton<PlayerManager>.Instance.MarkUserRatedUs();
 	}
 
 	/// <summary>

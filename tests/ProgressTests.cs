@@ -129,16 +129,16 @@ public class ProgressTests : IDisposable
     {
         Hud();
         PlayerManager pm = Player;
-        // A player at the start of level 3, as an earlier session left it.
+        // A player a little into level 3, as an earlier session left it; 145 XP fly as 10 icons of 14, the last with the rest.
         pm.player.level = 3;
-        pm.player.experience = 150;
+        pm.player.experience = 155;
         pm.player.unlockedLevel = 3;
         int coins = pm.GetInGameCurrencyAmount("COIN"), gems = pm.GetInGameCurrencyAmount("GEM");
         string url = null;
         Action<string, string> log = (kind, text) => { if (text.StartsWith("Application.OpenURL: ")) url = text.Substring(21); };
         EngineHost.LogMessage += log;
 
-        pm.AddPlayerExperience(150);
+        pm.AddPlayerExperience(145);
         Assert.Equal(4, pm.GetPlayerLevel());
         Assert.Equal(4, pm.player.unlockedLevel);
         Assert.Equal(coins + 150, pm.GetInGameCurrencyAmount("COIN"));
@@ -160,6 +160,14 @@ public class ProgressTests : IDisposable
         Assert.Equal(Config.GetConfig("share_url_android").value, url);
         rateUs.HidePopup();
         EngineHost.RunFor(0.5f);
+        // A player who rated is not asked again after a level-up.
+        pm.player.level = 3;
+        pm.player.experience = 155;
+        pm.AddPlayerExperience(145);
+        Assert.True(EngineHost.RunUntil(() => Shown(levelUp), 3f));
+        levelUp.HidePopup();
+        EngineHost.RunFor(0.5f);
+        Assert.False(Shown(rateUs));
 
         // The HUD's level icon previews the next level's rewards.
         Level.ShowNextLevelRewards();
@@ -216,8 +224,8 @@ public class ProgressTests : IDisposable
         RewardsPopupController rewards = Popup<RewardsPopupController>("RewardsPopup");
         Transform shown = Get<Transform>(rewards, "rewardsContainer");
         GameObject free = Get<GameObject>(wheel, "freeButtonGO"), ad = Get<GameObject>(wheel, "adButtonGO");
-        // Yesterday the player used every spin; the day has turned since.
-        pm.player.dailySpinsDoneToday = 3;
+        // Yesterday the player used the free spin; the day has turned since, with the game in the background.
+        pm.player.dailySpinsDoneToday = 1;
         pm.player.timeToResetDailySpin = DateTime.Now.AddMinutes(-1);
 
         Tap(Placed("dailySpin"));
