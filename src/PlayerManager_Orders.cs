@@ -49,9 +49,9 @@ public partial class PlayerManager : Singleton<PlayerManager>
 		OrderData result = null;
 		for (int i = 0; i < player.currentOrdersData.Count; i++)
 		{
-			result = player.currentOrdersData[i];
-			if (orderId == result.orderId && result.status != orderStatus) 
+			if (orderId == player.currentOrdersData[i].orderId && player.currentOrdersData[i].status != orderStatus) 
 			{
+				result = player.currentOrdersData[i];
 				result.status = orderStatus;
 				if (orderStatus == OrderStatus.COMPLETED)
 				{
