@@ -64,10 +64,10 @@ public class PlayerController : MonoBehaviour
             experienceForNextLevel = PlayerLevel.GetExperienceForNextLevel(PlayerManager.Instance.GetPlayerLevel());
             baseExperienceForCurrentLevel = PlayerLevel.GetBaseExperienceForLevel(PlayerManager.Instance.GetPlayerLevel());
 
-            // After a level change the bounds are recomputed and previousExp is reset to -1, so
-            // the next accumulation starts from that value rather than from the old level's
-            // progress.
-            previousExp = -1;
+            // After a level change the bounds are recomputed and previousExp restarts from where
+            // this batch began, relative to the new level, so adding the batch gives the progress
+            // within the new level rather than the old level's.
+            previousExp = (int)(oldAmount - baseExperienceForCurrentLevel);
         }
 
         UpdateExperienceAnimatorAppliers(earnedAmount);

@@ -147,6 +147,7 @@ public class ProgressTests : IDisposable
         LevelUpPopupController levelUp = Popup<LevelUpPopupController>("LevelUpPopup");
         Assert.True(EngineHost.RunUntil(() => Shown(levelUp), 3f));
         Assert.Equal("4", TextOf(Level, "playerLevel"));
+        Assert.Equal(0f, Get<Slider>(Level, "expSlider").value); // 300 XP: the very start of level 4
         Assert.Equal("4", TextOf(levelUp, "levelText"));
         // The level's two rewards and its unlock (the workshop).
         Assert.Equal(3, Get<GridLayoutGroup>(levelUp, "grid").GetComponentsInChildren<LevelUpElementController>(true).Length);
