@@ -15,6 +15,16 @@ public class ExperienceReceivedListener : AbstractReceivedListener {
         Singleton<FlyingCurrenciesEventsManager>.Instance.OnExpReachedDestination += OnExpReceived;
     }
 
+    /// <summary>
+    /// The manager outlives this object, so the handler is removed when it goes.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (Singleton<FlyingCurrenciesEventsManager>.Instance != null) {
+            Singleton<FlyingCurrenciesEventsManager>.Instance.OnExpReachedDestination -= OnExpReceived;
+        }
+    }
+
     private void OnExpReceived(int oldAmount, int earnedAmount)
     {
         foreach (var obj in objectsToAnimate) {
