@@ -58,6 +58,7 @@ public class MainBuildingAnimationStatesController : AnimationStatesController
         }
         else
         {
+            animPhraseForBoxIdle = "boxidle";
             if (maxIdleAnimationNumber > 0)
                 animPhraseForBoxIdle = animPhraseForBoxIdle + " " + maxIdleAnimationNumber;
         }

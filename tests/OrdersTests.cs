@@ -123,6 +123,8 @@ public class OrdersTests
         int ready = orders.Count(o => o.status == Open && Def(o).isFullfilled);
         Assert.Equal(ready.ToString(), Get<InGameNotificationBubbleProxy>(popup, "inGameNotificationProxy").inGameNotificationBubbleGO.GetComponent<Text>().text);
         Card<SimpleOrderItemController>(popup, i).SelectOrder();
+        Animator box = Placed("mainBuilding").buildingArt.GetComponent<Animator>();
+        box.StateNames.Add("boxidle 1");
         Dictionary<string, int> had = Has(Reqs(data).Select(r => r.currencyId).Append("COIN"));
         long xp = P.GetPlayerExperience();
         int level = P.GetPlayerLevel(), counter = P.GetActionCounter(ActionType.COMPLETE_ORDER), shipped = 0;
@@ -140,6 +142,13 @@ public class OrdersTests
         Assert.Equal(OrderStatus.COMPLETED, Saved().currentOrdersData[i].status);
         EngineHost.Run(1);
         Assert.True(Shows(Card<SimpleOrderItemController>(popup, i), "notAvailableYetContainer"));
+        // A second shipment in this opening, past the box's last numbered idle state: the box rests in that one.
+        int j = FirstOpen();
+        Give(Reqs(P.PeekCurrentOrders()[j]));
+        Card<SimpleOrderItemController>(popup, j).SelectOrder();
+        popup.OnShipOrderTap();
+        Assert.True(box.GetCurrentAnimatorStateInfo(0).IsName("boxidle 1"));
+        box.StateNames.Remove("boxidle 1");
         Close(popup);
         Assert.True(Placed("mainBuilding").buildingArt.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("boxout"));
     }
