@@ -113,7 +113,7 @@ public class LevelUpPopupController : PopupBaseController
 
     public void ShowRewardsForNextLevel(int level)
     {
-        // Example: passing 4 previews level 5; nothing shows when level 5 has no row.
+        // Example: passing 4 previews level 5; nothing shows when level 5 has no row or grants nothing.
         level++; // We want to show the next level's rewards
 
         var nextLevel = Singleton<DAO>.Instance.data.Minigame.PlayerLevel.FirstOrDefault(x => x.id == level);
@@ -128,9 +128,11 @@ public class LevelUpPopupController : PopupBaseController
         descriptionText.text = LocalizationManager.GetLocalizationTextStatic("level_up_popup_next_level_rewards");
 
 
-        // The result is ignored: an empty next level still opens, with the previous grid left in
-        // place.
-        Init(level);
+        // Like a level-up, an empty next level opens nothing, so no earlier grid is shown as its.
+        if (!Init(level))
+        {
+            return;
+        }
 
         ShowPopup();
 
