@@ -127,7 +127,7 @@ public class DailySpinPopupController : PopupBaseController
             }
             if (reward.typeEnum == RewardTypes.XP)
             {
-                AssetHelper.InstantiateXPIcon(child, false);
+                rewardsGODisplayed.Add(AssetHelper.InstantiateXPIcon(child, false));
             }
         }
     }
