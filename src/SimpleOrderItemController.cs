@@ -88,9 +88,10 @@ public class SimpleOrderItemController : MonoBehaviour {
 			// delay, everything else the reject delay.
 			float totalDuration = orderData.status == OrderStatus.COMPLETED ? order.secondsForNextOrderOnComplete : order.secondsForNextOrderOnReject;
 			timerElement.StartCountdown(orderData.whenShouldDie, totalDuration);
-			// This lambda is added on every Init that reaches here and is never removed, so
-			// repeated Init calls on the same slot stack handlers.
-			timerElement.OnTimerReachedZero += () => { if(onTimerZero != null) onTimerZero(); };
+			// Removing before adding keeps a single handler when Init runs more than once on the
+			// same slot.
+			timerElement.OnTimerReachedZero -= TimerElement_OnTimerReachedZero;
+			timerElement.OnTimerReachedZero += TimerElement_OnTimerReachedZero;
 			// Returning here skips the currency subscription below, so cooldown slots do not react
 			// to currency changes.
 			return;
@@ -128,6 +129,10 @@ public class SimpleOrderItemController : MonoBehaviour {
 		Singleton<PlayerManager>.Instance.OnChangeInGameCurrency += PlayerManager_Instance_OnChangeInGameCurrency;
 	}
 	
+	void TimerElement_OnTimerReachedZero() {
+		if(onTimerZero != null) onTimerZero();
+	}
+
 	/// <summary>
 	/// Pushes the new amount to every shown requirement that tracks the changed currency.
 	/// </summary>
