@@ -129,7 +129,7 @@ public class Order : BaseDAO {
     /// table.
     /// </summary>
     static public List<Order> GetRandomOrdersWeightedAndCapped(int amountOfOrders, List<Order> dontIncludeOrdersList = null) {
-        var availableOrders = GetAvailableOrdersByPlayerLevel();
+        var availableOrders = GetAllOrdersByPlayerLevel();
         if (dontIncludeOrdersList != null) {
             availableOrders = availableOrders.Except(dontIncludeOrdersList).ToList();
         }
