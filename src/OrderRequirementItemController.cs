@@ -19,7 +19,7 @@ public class OrderRequirementItemController : MonoBehaviour, IPointerDownHandler
 
 	/// <summary>
 	/// A null requirement hides the row and leaves the popup and bar unset; the pointer handlers
-	/// then have nothing to use.
+	/// then do nothing.
 	/// </summary>
 	public void Init(OrderRequirement req, Color? progressBarColor = null) {
 		orderRequirement = req;
@@ -68,10 +68,10 @@ public class OrderRequirementItemController : MonoBehaviour, IPointerDownHandler
 	/// Info popup shows while pressed and hides on release.
 	/// </summary>
 	public void OnPointerDown(PointerEventData eventData) {
-		icpc.Init(curr, transform.position, false);
+		if (icpc != null) icpc.Init(curr, transform.position, false);
 	}
 
 	public void OnPointerUp(PointerEventData eventData) {
-		icpc.HidePopup();
+		if (icpc != null) icpc.HidePopup();
 	}
 }
