@@ -244,14 +244,14 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	}
 	/// <summary>
 	/// Remembered in memory only, so after a restart an achievement that is still unclaimed is
-	/// announced again.
+	/// announced again; a claimed one is not.
 	/// </summary>
 	List<string> achievementsAchievedNotified = new List<string>();
 	public void CheckAchievementsAchieved(ActionType _type)
 	{
 		foreach (Achievement achi in GetAchievementsToFullfill())
 		{
-			if (achi.IsAchievementOfType(_type) && achievementsAchievedNotified.IndexOf(achi.id) == -1 && achi.isFullfilled) 
+			if (achi.IsAchievementOfType(_type) && achievementsAchievedNotified.IndexOf(achi.id) == -1 && achi.isFullfilled && GetClaimedAchievementIds().IndexOf(achi.id) == -1) 
 			{
 				TriggerAchievementAchieved(achi);
 			}
