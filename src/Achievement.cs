@@ -69,14 +69,14 @@ public class Achievement : BaseDAO {
     }
 
     /// <summary>
-    /// Sums the counters across all requirements, so progress in one can add to the total while
-    /// another is still short.
+    /// Sums the counters across all requirements, each capped at its amount, so a surplus in one
+    /// cannot make up for another that is still short.
     /// </summary>
     public int completedRequirementAmount {
         get {
             int counter = 0;
             foreach (var requirement in requirements) {
-                counter += PlayerManager.Instance.GetActionCounter(requirement.typeEnum, requirement.itemId);
+                counter += Math.Min(PlayerManager.Instance.GetActionCounter(requirement.typeEnum, requirement.itemId), requirement.requiredAmount);
             }
 
             return counter;
