@@ -461,7 +461,7 @@ public class SimpleOrdersPopupController : PopupBaseController {
 		bool running = boostEnd != DateTime.MinValue;
 
 		TimerGO.SetActive(running);
-		AdButton.GetComponent<Button>().interactable = running ? false : true;
+		AdButton.GetComponent<Button>().interactable = running ? false : AdManager.IsReadyToBeShown();
 		boostedBackground.SetActive(running);
 
 		if (boostEnd != DateTime.MinValue) {
