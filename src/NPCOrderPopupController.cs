@@ -187,15 +187,9 @@ public class NPCOrderPopupController : PopupBaseController
         if (data.messageMiddle.Key > DateTime.Now)
         {
             onGoingMessageTimer.StartCountdown(data.messageMiddle.Key);
-            // Handlers are added on each Init and never removed, so they pile up when the popup
-            // reinitialises.
-            onGoingMessageTimer.OnTimerReachedZero += () =>
-            {
-                messageOnGoing.text = Singleton<LocalizationManager>.Instance.GetLocalizationText(data.messageMiddle.Value);
-                timeMessage.text = string.Format(
-                    Singleton<LocalizationManager>.Instance.GetLocalizationText("npc_order_on_going_time"), 
-                    data.messageMiddle.Key.ToString("HH:mm"));
-            };
+            // Removing before adding keeps a single handler however often the popup reinitialises.
+            onGoingMessageTimer.OnTimerReachedZero -= OnGoingMessageTimer_OnTimerReachedZero;
+            onGoingMessageTimer.OnTimerReachedZero += OnGoingMessageTimer_OnTimerReachedZero;
 
             messageOnGoing.text = Singleton<LocalizationManager>.Instance.GetLocalizationText("npc_order_no_new_message_on_going");
         }
@@ -212,6 +206,7 @@ public class NPCOrderPopupController : PopupBaseController
 
         toyNameOnGoing.text = LocalizationManager.GetLocalizationTextStatic($"{toy.id}_name");
         // Reinitialising at zero moves the popup to the done state.
+        progressBar.OnTimerReachedZero -= ProgressBar_OnTimerReachedZero;
         progressBar.OnTimerReachedZero += ProgressBar_OnTimerReachedZero;
 
         gemPrice = Singleton<SpeedUpManager>.Instance
@@ -234,6 +229,14 @@ public class NPCOrderPopupController : PopupBaseController
             var newLootItem = Instantiate(doneGameObject, LootReceivedGrid, false);
             newLootItem.GetComponent<LevelUpElementController>().Init(l);
         }
+    }
+
+    private void OnGoingMessageTimer_OnTimerReachedZero()
+    {
+        messageOnGoing.text = Singleton<LocalizationManager>.Instance.GetLocalizationText(data.messageMiddle.Value);
+        timeMessage.text = string.Format(
+            Singleton<LocalizationManager>.Instance.GetLocalizationText("npc_order_on_going_time"), 
+            data.messageMiddle.Key.ToString("HH:mm"));
     }
 
     private void ProgressBar_OnTimerReachedZero()
