@@ -137,10 +137,10 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Unsubscribes on disable because the manager outlives this object; the null check covers
-    /// teardown order.
+    /// Unsubscribes on destroy because the manager outlives this object, and Start, which
+    /// subscribes, does not run again after a disable; the null check covers teardown order.
     /// </summary>
-    private void OnDisable()
+    private void OnDestroy()
     {
         if (FlyingCurrenciesEventsManager.Instance != null)
         {
