@@ -122,6 +122,18 @@ public class ProgressTests : IDisposable
         fresh.HidePopup();
         pm.GetAllInGameCurrencies()["TOY_CAR"] += had;
         EngineHost.RunFor(0.5f);
+
+        // An XP counter whose screen has gone is no longer called when experience lands.
+        ExperienceReceivedListener gone = Spawn<ExperienceReceivedListener>("GoneXP", l => Get<List<AnimationApplierController>>(l, "objectsToAnimate")
+            .Add(Txt(l.transform, "Tally").gameObject.AddComponent<TallyNumbersAnimationApplierController>()));
+        Text tally = gone.GetComponentInChildren<Text>();
+        EngineHost.Run(2);
+        UnityEngine.Object.Destroy(gone.gameObject);
+        EngineHost.Run(1);
+        tally.text = "5";
+        FlyingCurrenciesEventsManager.Instance.TriggerExpReceivedEvent((int)pm.GetPlayerExperience(), 0);
+        EngineHost.RunFor(0.5f);
+        Assert.Equal("5", tally.text);
     }
 
     [Fact]
@@ -147,6 +159,7 @@ public class ProgressTests : IDisposable
         LevelUpPopupController levelUp = Popup<LevelUpPopupController>("LevelUpPopup");
         Assert.True(EngineHost.RunUntil(() => Shown(levelUp), 3f));
         Assert.Equal("4", TextOf(Level, "playerLevel"));
+        Assert.Equal(0f, Get<Slider>(Level, "expSlider").value); // 300 XP: the very start of level 4
         Assert.Equal("4", TextOf(levelUp, "levelText"));
         // The level's two rewards and its unlock (the workshop).
         Assert.Equal(3, Get<GridLayoutGroup>(levelUp, "grid").GetComponentsInChildren<LevelUpElementController>(true).Length);
