@@ -290,13 +290,13 @@ public partial class PlayerManager : Singleton<PlayerManager>
 		UpgradeStorageLevel(type.ToString());
 	}
 	/// <summary>
-	/// Looks up the next level by level alone, and upgrades only when every required currency can
-	/// be paid.
+	/// Looks up this storage's next level, and upgrades only when every required currency can be
+	/// paid.
 	/// </summary>
 	public void UpgradeStorageLevel(string storageId)
 	{
 		if(!player.storage.ContainsKey(storageId)) return;
-		var storage = Singleton<DAO>.Instance.data.Minigame.Storage.FirstOrDefault(x => x.level == player.storage[storageId].storageConfig.level +1);
+		var storage = Singleton<DAO>.Instance.data.Minigame.Storage.FirstOrDefault(x => x.storage_id == storageId && x.level == player.storage[storageId].storageConfig.level +1);
 		if(storage!=null)
 		{
 			var requires = Singleton<DAO>.Instance.data.Minigame.Required.Where(x => x.id == storage.required_id).ToDictionary(x => x.currency_id, x => x.amount);;

@@ -131,7 +131,8 @@ public class ProductionTests
         GameWorld.CloseAll();
     }
 
-    // The upgrade needs 100 coins and 3 paint; the player holds 1 paint and buys the other 2 with gems.
+    // The upgrade needs 100 coins and 3 paint; the player holds 1 paint and buys the other 2 with gems. Another storage
+    // type's level 2 is listed first in the data.
     [Fact]
     public void TheStorageShowsItsFillAndItsUpgradeBuysTheMissingPartWithGemsAndRaisesTheCapacity()
     {
@@ -154,7 +155,10 @@ public class ProductionTests
         Assert.Equal(3, Amount("PAINT"));
         Assert.Equal(gems - 2, Amount("GEM"));
 
+        Storage other = new Storage { storage_id = "OTHER_STORAGE", level = 2, amount = 90, required_id = "" };
+        DAO.Instance.data.Minigame.Storage.Insert(0, other);
         buy.BuyStorage();
+        DAO.Instance.data.Minigame.Storage.Remove(other);
         EngineHost.Run(3);
         Assert.Equal(2, GameWorld.Saved().storage["SPARK_STORAGE"].storageConfig.level);
         Assert.Equal(60, pm.GetStorageCapacity("SPARK_STORAGE"));
