@@ -202,6 +202,10 @@ public class ItemSlotController : MonoBehaviour
 
 		PopupHelper.OpenSpeedUpPopup("item_speed_up_incubating_action_title", collectingCurrency.titleKey, accelerateCurrency, currencyCost, "generic_speed_up_button_cta_text", collectingCurrency.asset_ui, 
 			transform.position, () => {
+				// A full storage cannot take the item, so nothing is paid and the timer keeps running.
+				if (!Singleton<PlayerManager>.Instance.CheckIfStorageIsAvailable(collectingCurrency)) {
+					return;
+				}
 				// Failing to pay sends the player to the store and keeps the timer running.
 				if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(itemData.accelerates_with_currency, currencyCost)) {
 					Utils.OpenStore();

@@ -83,6 +83,16 @@ public class ProductionTests
 
         GameWorld.Tap(bc);
         ProductionScene.Drag(0, 0);
+        // While the storage is full the speed-up is not paid: the storage asks to be expanded and the countdown goes on.
+        int room = pm.GetStorageCapacity("SPARK_STORAGE") - pm.GetStorageCount("SPARK_STORAGE");
+        pm.GiveInGameCurrency("WOOD", room);
+        Incubator().GetComponentsInChildren<ItemSlotController>()[0].TapToSpeedUp();
+        EngineHost.Run(2);
+        ProductionScene.Shown<SpeedUpPopupController>("SpeedUpPopup").OnYesButtonTap();
+        EngineHost.Run(3);
+        Assert.Equal(gems, Amount("GEM"));
+        ProductionScene.Shown<StorageAskForExpandPopupController>("StorageAskForExpandPopup").HidePopup();
+        pm.SpendInGameCurrency("WOOD", room);
         Incubator().GetComponentsInChildren<ItemSlotController>()[0].TapToSpeedUp();
         EngineHost.Run(2);
         ProductionScene.Shown<SpeedUpPopupController>("SpeedUpPopup").OnYesButtonTap();
