@@ -223,7 +223,8 @@ public class ItemSlotController : MonoBehaviour
 		SlotUnlockCost unlockCost = Singleton<DAO>.Instance.data.Elements.SlotUnlockCost.FirstOrDefault(x => x.buildingId == buildingController.building.id && x.slotIndex == slotIndex);
 
 		Currency currency = null;
-		// With no unlock cost record the popup opens with a null currency and a cost of -1.
+		// With no unlock cost record the popup opens with a null currency and a cost of -1, and the
+		// slot unlocks without a payment.
 		int cost = -1;
 
 		if (unlockCost != null) {
@@ -233,7 +234,7 @@ public class ItemSlotController : MonoBehaviour
 
 		PopupHelper.OpenSpeedUpPopup("popup_confirm_unlock_slot_title", "popup_confirm_unlock_slot_message", currency, cost, "popup_confirm_unlock_slot_button_cta_text", "UI/UIIconSlotUnlock",
 		    transform.position, () => {
-				if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(unlockCost.unlockCurrencyId, unlockCost.unlockCost)) {
+				if (unlockCost != null && !Singleton<PlayerManager>.Instance.SpendInGameCurrency(unlockCost.unlockCurrencyId, unlockCost.unlockCost)) {
 					Utils.OpenStore();
 					return;
 				}

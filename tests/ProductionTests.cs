@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -110,6 +111,25 @@ public class ProductionTests
         Stopwatch sw = Stopwatch.StartNew();
         EngineHost.RunRealTime(() => pm.GetCapacitySlots(other.GetBuildingId()).Count > 0 || sw.Elapsed.TotalSeconds > 3);
         Assert.Equal(new[] { "PAINT" }, pm.GetCapacitySlots(other.GetBuildingId()));
+        CloseIncubator();
+
+        // A slot the data gives no unlock cost opens for nothing.
+        BuildingController free = ProductionScene.Building("sawmill");
+        SlotUnlockCost cost = DAO.Instance.data.Elements.SlotUnlockCost.First(x => x.buildingId == "sawmill" && x.slotIndex == 2);
+        DAO.Instance.data.Elements.SlotUnlockCost.Remove(cost);
+        try
+        {
+            GameWorld.Tap(free);
+            Incubator().GetComponentsInChildren<ItemSlotController>()[2].TapToUnlockSlot();
+            EngineHost.Run(2);
+            ProductionScene.Shown<SpeedUpPopupController>("SpeedUpPopup").OnYesButtonTap();
+        }
+        finally
+        {
+            DAO.Instance.data.Elements.SlotUnlockCost.Add(cost);
+        }
+        Assert.Equal(gems - 6, Amount("GEM"));
+        Assert.True(pm.GetAllSlot(free.GetBuildingId())[2].isAvailable);
         CloseIncubator();
     }
 
