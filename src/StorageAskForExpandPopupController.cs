@@ -30,8 +30,10 @@ public class StorageAskForExpandPopupController : PopupBaseController {
 
 	public void GoToStorage() {
 		spc.OpenStorageUpgradePopup();
-		// Reuses the storage popup's building and instance so the tap targets that building.
-		BuildingEventsManager.Instance.TriggerProductiveBuildingTap(spc.building.id, spc._instanceId, spc.buildingController.assetContainer.transform);
+		// Reuses the storage popup's building and instance so the tap targets that building; with no
+		// storage building set yet (none placed) there is nothing to tap.
+		if (spc.buildingController != null)
+			BuildingEventsManager.Instance.TriggerProductiveBuildingTap(spc.building.id, spc._instanceId, spc.buildingController.assetContainer.transform);
 
 		HidePopup();
 	}
