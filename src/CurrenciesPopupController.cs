@@ -48,7 +48,8 @@ public class CurrenciesPopupController : PopupBaseController
         }
     }
 
-    private void OnDisable()
+    // Start subscribes once, so the handler stays while the popup is hidden and goes with it.
+    private void OnDestroy()
     {
         if (PlayerManager.Instance != null)
         {

@@ -113,6 +113,9 @@ public class ProgressTests : IDisposable
         int had = pm.GetInGameCurrencyAmount("TOY_CAR");
         pm.GetAllInGameCurrencies().Remove("TOY_CAR");
         NewCurrencyAcquiredPopup fresh = Popup<NewCurrencyAcquiredPopup>("NewCurrencyPopup");
+        GameObject currencies = Popup<CurrenciesPopupController>("CurrenciesPopup").gameObject;
+        currencies.SetActive(false); // the list was hidden once and is shown again
+        currencies.SetActive(true);
         pm.GiveInGameCurrency("TOY_CAR", 1);
         EngineHost.RunFor(1f);
         Assert.True(Shown(fresh));
