@@ -127,6 +127,14 @@ public class InfoPopupController : MonoBehaviour {
                 }
             }
         }
+        else
+        {
+            // An item with no recipe takes the no-recipe size and offset.
+            ((RectTransform)panel.gameObject.transform).sizeDelta = sizeNoRecipe;
+            infoRecipe.SetActive(false);
+            position.y += offsetYNoRecipe;
+            transform.position = position;
+        }
 
 
         time.text = Jalvinix.Common.Utils.FormatTime(item.time_it_takes);

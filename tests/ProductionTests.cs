@@ -54,6 +54,10 @@ public class ProductionTests
         Assert.Equal("WOOD", slots[0].item_id);
         Assert.Null(slots[1].item_id);
         Assert.Equal(produced + 1, pm.GetActionCounter(ActionType.PRODUCE, "WOOD"));
+        // The wood's info (no recipe) took the no-recipe size, with no recipe area.
+        InfoPopupController info = GameWorld.Get<GameObject>(Incubator(), "Info").GetComponent<InfoPopupController>();
+        Assert.Equal(info.sizeNoRecipe, ((RectTransform)GameWorld.Get<GameObject>(info, "panel").transform).sizeDelta);
+        Assert.False(GameWorld.Get<GameObject>(info, "infoRecipe").activeSelf);
 
         DateTime done = slots[0].openTime = DateTime.Now.AddSeconds(1);
         CloseIncubator();
