@@ -30,11 +30,18 @@ public class CurrenciesDisplayController : MonoBehaviour
 
         this.currencyAmount.text = oldAmount.ToString();
 
-        // These subscriptions are never removed, so the singletons keep a reference after this
-        // object is destroyed.
+        // The singletons outlive this object, so OnDestroy removes these subscriptions.
         Singleton<FlyingCurrenciesEventsManager>.Instance.OnCurrencyReachedDestination += UpdateCurrencyTextDisplay;
 
         Singleton<PlayerManager>.Instance.OnChangeInGameCurrency += OnSpentCurrency;
+    }
+
+    private void OnDestroy()
+    {
+        if (Singleton<FlyingCurrenciesEventsManager>.Instance != null)
+            Singleton<FlyingCurrenciesEventsManager>.Instance.OnCurrencyReachedDestination -= UpdateCurrencyTextDisplay;
+        if (Singleton<PlayerManager>.Instance != null)
+            Singleton<PlayerManager>.Instance.OnChangeInGameCurrency -= OnSpentCurrency;
     }
 
     private void OnSpentCurrency(string currencyName, int _oldamount, int newAmount, bool newCurrency = false, Vector3? worldPositionChangeOrigin = default(Vector3?))

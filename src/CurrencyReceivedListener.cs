@@ -21,6 +21,16 @@ public class CurrencyReceivedListener : AbstractReceivedListener {
         Singleton<FlyingCurrenciesEventsManager>.Instance.OnCurrencyReachedDestination += OnReceivedCurrency;
     }
 
+    /// <summary>
+    /// The manager outlives this object, so the handler is removed when it goes.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (Singleton<FlyingCurrenciesEventsManager>.Instance != null) {
+            Singleton<FlyingCurrenciesEventsManager>.Instance.OnCurrencyReachedDestination -= OnReceivedCurrency;
+        }
+    }
+
     private void OnReceivedCurrency(string currencyId)
     {
         // With anyCurrency set, every currency triggers the animation.

@@ -93,6 +93,21 @@ public class ProgressTests : IDisposable
         EngineHost.RunFor(1f);
         int coins = pm.GetInGameCurrencyAmount("COIN");
         Assert.Equal(coins.ToString(), TextOf(Coins, "currencyAmount"));
+        // A HUD gone with its scene: neither its coin counter nor a tally its listener animates moves any more.
+        CurrencyReceivedListener heard = Coins.GetComponent<CurrencyReceivedListener>();
+        Text shown = Get<Text>(Coins, "currencyAmount"), tally = Txt(heard.transform, "Tally");
+        tally.text = "5";
+        Get<List<AnimationApplierController>>(heard, "objectsToAnimate").Add(tally.gameObject.AddComponent<TallyNumbersAnimationApplierController>());
+        UnityEngine.Object.Destroy(heard.gameObject);
+        EngineHost.Run(1);
+        pm.GiveInGameCurrency("COIN", 1);
+        FlyingCurrenciesEventsManager.Instance.TriggerCurrencyReceivedEvent("COIN");
+        EngineHost.RunFor(1f);
+        Assert.Equal(coins.ToString(), shown.text);
+        Assert.Equal("5", tally.text);
+        pm.GetAllInGameCurrencies()["COIN"] -= 1;
+        Hud();
+        EngineHost.RunFor(1f);
         Text price = new GameObject("Price").AddComponent<Text>();
         price.text = (coins + 5).ToString();
         NotEnoughCoinsTextTinting tint = price.gameObject.AddComponent<NotEnoughCoinsTextTinting>();
