@@ -38,6 +38,15 @@ public class StoreController : PopupBaseController
         }
     }
 
+    // The singletons outlive the popup, so its handlers go with it.
+    private void OnDestroy()
+    {
+        if (Singleton<PlayerManager>.Instance != null)
+            Singleton<PlayerManager>.Instance.OnChangePlayerExperience -= PlayerManager_Instance_OnChangePlayerExperience;
+        if (Singleton<IAPController>.Instance != null)
+            Singleton<IAPController>.Instance.OnIAPConfigured -= IAPController_Instance_OnIAPConfigured;
+    }
+
     private void PlayerManager_Instance_OnChangePlayerExperience(long newExperience, long deltaExperience, int level, bool didWeChangeOfLevel, Vector3? worldPositionChangeOrigin = null)
     {
         // Offers depend on level, so the list is rebuilt only when the level changes.

@@ -54,6 +54,12 @@ public class ServicesTests
         rewards.HidePopup();
         store.HidePopup();
         EngineHost.RunFor(0.5f);
+
+        // The store goes with its scene: the player's level no longer calls it.
+        UnityEngine.Object.Destroy(store.gameObject);
+        EngineHost.Run(1);
+        PopupManager.Instance.InitializePopupList(PopupManager.Instance.gameObject);
+        Assert.DoesNotContain(store, (Get<Delegate>(pm, "OnChangePlayerExperience")?.GetInvocationList() ?? new Delegate[0]).Select(d => d.Target));
     }
 
     [Fact]
