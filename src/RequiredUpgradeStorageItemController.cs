@@ -41,7 +41,8 @@ public class RequiredUpgradeStorageItemController : MonoBehaviour
         var current = Singleton<PlayerManager>.Instance.GetInGameCurrencyAmount(currency.id);
         progressBar.SetRequiredAmountBarType(current, amountNeeded, colorWhenNotFulfilled, colorFulfilled);
 
-        // A new asset is instantiated on every refresh.
+        // The asset is replaced on every refresh.
+        Jalvinix.Common.Utils.RemoveAllChildren(AssetContainer.transform);
         AssetHelper.InstantiateAsset(currency.asset_ui, AssetContainer.transform);
 
         // This is negative or zero once the amount is met, and BuyMissing ignores that.

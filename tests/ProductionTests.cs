@@ -188,6 +188,7 @@ public class ProductionTests
         EngineHost.Run(3);
         Assert.Equal(3, Amount("PAINT"));
         Assert.Equal(gems - 2, Amount("GEM"));
+        Assert.Equal(1, GameWorld.Get<GameObject>(buy.GetComponentsInChildren<RequiredUpgradeStorageItemController>()[1], "AssetContainer").transform.childCount);
 
         Storage other = new Storage { storage_id = "OTHER_STORAGE", level = 2, amount = 90, required_id = "" };
         DAO.Instance.data.Minigame.Storage.Insert(0, other);
