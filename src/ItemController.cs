@@ -58,7 +58,9 @@ public class ItemController : MonoBehaviour
     }
     public void BackToColor()
     {
-        image.GetComponent<Image>().DOColor(Color.white, 0.5f);
+        // As in ItemNotAvailable, a locked item keeps its half-alpha look.
+        if (Singleton<PlayerManager>.Instance.IsThisUnlocked(item.currency_id))
+            image.GetComponent<Image>().DOColor(Color.white, 0.5f);
     }
     //test method
     public void DebugGiveCurrency()

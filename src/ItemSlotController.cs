@@ -126,7 +126,7 @@ public class ItemSlotController : MonoBehaviour
 		incubator.CheckAccelerateLabel(this.slot);
 
 		Slot slot = Singleton<PlayerManager>.Instance.GetSlot(buildingInstanceId, slotIndex);
-		Item item = Singleton<DAO>.Instance.data.Elements.Item.FirstOrDefault(x => x.building_id == Singleton<PlayerManager>.Instance.GetBuildingIdFromUUID(buildingInstanceId) && x.currency_id == slot.item_id);
+		Item item = Singleton<DAO>.Instance.data.Elements.Item.FirstOrDefault(x => slot != null && x.building_id == Singleton<PlayerManager>.Instance.GetBuildingIdFromUUID(buildingInstanceId) && x.currency_id == slot.item_id);
 
 		if (slot != null) {
 			// Half alpha dims the slot art while an item is in progress; ResetSlot restores it to

@@ -58,6 +58,7 @@ public class RequiredUpgradeStorageItemController : MonoBehaviour
             // gems.
             gemCost = (amountNeeded - current) * currency.gem_value;
             buttonAmount.text = gemCost.ToString();
+            buttonGO.SetActive(true);
         }
         
     }

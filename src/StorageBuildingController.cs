@@ -28,8 +28,10 @@ public class StorageBuildingController : MonoBehaviour
     {
         bc = GetComponent<BuildingController>();
         FillData();
-        // Init subscribes as well as OnEnable, so if the object was enabled with the manager
-        // present both subscriptions stay and each change refreshes twice.
+        // Init subscribes as well as OnEnable, so it removes first: an object enabled with the
+        // manager present keeps a single subscription.
+        Singleton<PlayerManager>.Instance.OnChangeInGameCurrency -= PlayerManager_OnChangeInGameCurrency;
+        Singleton<PlayerManager>.Instance.OnStorageChange -= PlayerManager_OnStorageChange;
         Singleton<PlayerManager>.Instance.OnChangeInGameCurrency += PlayerManager_OnChangeInGameCurrency;
         Singleton<PlayerManager>.Instance.OnStorageChange += PlayerManager_OnStorageChange;
     }
