@@ -126,7 +126,7 @@ public class ItemSlotController : MonoBehaviour
 		incubator.CheckAccelerateLabel(this.slot);
 
 		Slot slot = Singleton<PlayerManager>.Instance.GetSlot(buildingInstanceId, slotIndex);
-		Item item = Singleton<DAO>.Instance.data.Elements.Item.FirstOrDefault(x => x.building_id == Singleton<PlayerManager>.Instance.GetBuildingIdFromUUID(buildingInstanceId) && x.currency_id == slot.item_id);
+		Item item = Singleton<DAO>.Instance.data.Elements.Item.FirstOrDefault(x => slot != null && x.building_id == Singleton<PlayerManager>.Instance.GetBuildingIdFromUUID(buildingInstanceId) && x.currency_id == slot.item_id);
 
 		if (slot != null) {
 			// Half alpha dims the slot art while an item is in progress; ResetSlot restores it to
@@ -202,6 +202,10 @@ public class ItemSlotController : MonoBehaviour
 
 		PopupHelper.OpenSpeedUpPopup("item_speed_up_incubating_action_title", collectingCurrency.titleKey, accelerateCurrency, currencyCost, "generic_speed_up_button_cta_text", collectingCurrency.asset_ui, 
 			transform.position, () => {
+				// A full storage cannot take the item, so nothing is paid and the timer keeps running.
+				if (!Singleton<PlayerManager>.Instance.CheckIfStorageIsAvailable(collectingCurrency)) {
+					return;
+				}
 				// Failing to pay sends the player to the store and keeps the timer running.
 				if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(itemData.accelerates_with_currency, currencyCost)) {
 					Utils.OpenStore();
@@ -219,7 +223,8 @@ public class ItemSlotController : MonoBehaviour
 		SlotUnlockCost unlockCost = Singleton<DAO>.Instance.data.Elements.SlotUnlockCost.FirstOrDefault(x => x.buildingId == buildingController.building.id && x.slotIndex == slotIndex);
 
 		Currency currency = null;
-		// With no unlock cost record the popup opens with a null currency and a cost of -1.
+		// With no unlock cost record the popup opens with a null currency and a cost of -1, and the
+		// slot unlocks without a payment.
 		int cost = -1;
 
 		if (unlockCost != null) {
@@ -229,7 +234,7 @@ public class ItemSlotController : MonoBehaviour
 
 		PopupHelper.OpenSpeedUpPopup("popup_confirm_unlock_slot_title", "popup_confirm_unlock_slot_message", currency, cost, "popup_confirm_unlock_slot_button_cta_text", "UI/UIIconSlotUnlock",
 		    transform.position, () => {
-				if (!Singleton<PlayerManager>.Instance.SpendInGameCurrency(unlockCost.unlockCurrencyId, unlockCost.unlockCost)) {
+				if (unlockCost != null && !Singleton<PlayerManager>.Instance.SpendInGameCurrency(unlockCost.unlockCurrencyId, unlockCost.unlockCost)) {
 					Utils.OpenStore();
 					return;
 				}

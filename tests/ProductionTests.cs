@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,6 +54,10 @@ public class ProductionTests
         Assert.Equal("WOOD", slots[0].item_id);
         Assert.Null(slots[1].item_id);
         Assert.Equal(produced + 1, pm.GetActionCounter(ActionType.PRODUCE, "WOOD"));
+        // The wood's info (no recipe) took the no-recipe size, with no recipe area.
+        InfoPopupController info = GameWorld.Get<GameObject>(Incubator(), "Info").GetComponent<InfoPopupController>();
+        Assert.Equal(info.sizeNoRecipe, ((RectTransform)GameWorld.Get<GameObject>(info, "panel").transform).sizeDelta);
+        Assert.False(GameWorld.Get<GameObject>(info, "infoRecipe").activeSelf);
 
         DateTime done = slots[0].openTime = DateTime.Now.AddSeconds(1);
         CloseIncubator();
@@ -83,6 +88,16 @@ public class ProductionTests
 
         GameWorld.Tap(bc);
         ProductionScene.Drag(0, 0);
+        // While the storage is full the speed-up is not paid: the storage asks to be expanded and the countdown goes on.
+        int room = pm.GetStorageCapacity("SPARK_STORAGE") - pm.GetStorageCount("SPARK_STORAGE");
+        pm.GiveInGameCurrency("WOOD", room);
+        Incubator().GetComponentsInChildren<ItemSlotController>()[0].TapToSpeedUp();
+        EngineHost.Run(2);
+        ProductionScene.Shown<SpeedUpPopupController>("SpeedUpPopup").OnYesButtonTap();
+        EngineHost.Run(3);
+        Assert.Equal(gems, Amount("GEM"));
+        ProductionScene.Shown<StorageAskForExpandPopupController>("StorageAskForExpandPopup").HidePopup();
+        pm.SpendInGameCurrency("WOOD", room);
         Incubator().GetComponentsInChildren<ItemSlotController>()[0].TapToSpeedUp();
         EngineHost.Run(2);
         ProductionScene.Shown<SpeedUpPopupController>("SpeedUpPopup").OnYesButtonTap();
@@ -100,6 +115,25 @@ public class ProductionTests
         Stopwatch sw = Stopwatch.StartNew();
         EngineHost.RunRealTime(() => pm.GetCapacitySlots(other.GetBuildingId()).Count > 0 || sw.Elapsed.TotalSeconds > 3);
         Assert.Equal(new[] { "PAINT" }, pm.GetCapacitySlots(other.GetBuildingId()));
+        CloseIncubator();
+
+        // A slot the data gives no unlock cost opens for nothing.
+        BuildingController free = ProductionScene.Building("sawmill");
+        SlotUnlockCost cost = DAO.Instance.data.Elements.SlotUnlockCost.First(x => x.buildingId == "sawmill" && x.slotIndex == 2);
+        DAO.Instance.data.Elements.SlotUnlockCost.Remove(cost);
+        try
+        {
+            GameWorld.Tap(free);
+            Incubator().GetComponentsInChildren<ItemSlotController>()[2].TapToUnlockSlot();
+            EngineHost.Run(2);
+            ProductionScene.Shown<SpeedUpPopupController>("SpeedUpPopup").OnYesButtonTap();
+        }
+        finally
+        {
+            DAO.Instance.data.Elements.SlotUnlockCost.Add(cost);
+        }
+        Assert.Equal(gems - 6, Amount("GEM"));
+        Assert.True(pm.GetAllSlot(free.GetBuildingId())[2].isAvailable);
         CloseIncubator();
     }
 
@@ -131,7 +165,8 @@ public class ProductionTests
         GameWorld.CloseAll();
     }
 
-    // The upgrade needs 100 coins and 3 paint; the player holds 1 paint and buys the other 2 with gems.
+    // The upgrade needs 100 coins and 3 paint; the player holds 1 paint and buys the other 2 with gems. Another storage
+    // type's level 2 is listed first in the data.
     [Fact]
     public void TheStorageShowsItsFillAndItsUpgradeBuysTheMissingPartWithGemsAndRaisesTheCapacity()
     {
@@ -153,8 +188,12 @@ public class ProductionTests
         EngineHost.Run(3);
         Assert.Equal(3, Amount("PAINT"));
         Assert.Equal(gems - 2, Amount("GEM"));
+        Assert.Equal(1, GameWorld.Get<GameObject>(buy.GetComponentsInChildren<RequiredUpgradeStorageItemController>()[1], "AssetContainer").transform.childCount);
 
+        Storage other = new Storage { storage_id = "OTHER_STORAGE", level = 2, amount = 90, required_id = "" };
+        DAO.Instance.data.Minigame.Storage.Insert(0, other);
         buy.BuyStorage();
+        DAO.Instance.data.Minigame.Storage.Remove(other);
         EngineHost.Run(3);
         Assert.Equal(2, GameWorld.Saved().storage["SPARK_STORAGE"].storageConfig.level);
         Assert.Equal(60, pm.GetStorageCapacity("SPARK_STORAGE"));
