@@ -359,13 +359,13 @@ namespace Jalvinix.Common {
 			bool equals = true;
 			Vector3 dif = lhs - rhs;
 
-			if (epsilon.x > 0 && Mathf.Abs(dif.x) < epsilon.x)
+			if (epsilon.x > 0 && Mathf.Abs(dif.x) >= epsilon.x)
 				equals = false;
 
-			if (epsilon.y > 0 && Mathf.Abs(dif.y) < epsilon.y)
+			if (epsilon.y > 0 && Mathf.Abs(dif.y) >= epsilon.y)
 				equals = false;
 
-			if (epsilon.z > 0 && Mathf.Abs(dif.z) < epsilon.z)
+			if (epsilon.z > 0 && Mathf.Abs(dif.z) >= epsilon.z)
 				equals = false;
 
 			return equals;
