@@ -146,30 +146,27 @@ public class AudioManager : Singleton<AudioManager> {
     }
 
     IEnumerator FadeOutMusicSources() {
-        AudioSource downOne = new AudioSource();
-        AudioSource downTwo = new AudioSource();
+        List<AudioSource> downs = new List<AudioSource>();
         float FadeTime = 0.3f;
 
         foreach (AudioSource var in musicChannels) {
             if (var != MusicSource) {
-                if (downOne == null) {
-                    downOne = var;
-                } else {
-                    downTwo = var;
-                }
+                downs.Add(var);
             }
         }
 
-        float startVolume = downOne.volume;
-        // Other music channels fade linearly to zero over about 0.3 seconds, then stop; the new
-        // source then rises by 0.1 per 0.3 seconds until it reaches full volume.
-        while (downOne.volume > 0) {
-            downOne.volume -= startVolume * Time.deltaTime / FadeTime;
-            downTwo.volume -= startVolume * Time.deltaTime / FadeTime;
+        float startVolume = downs.Count > 0 ? downs[0].volume : 0f;
+        // Every other music channel fades linearly to zero over about 0.3 seconds, then stops; the
+        // new source then rises by 0.1 per 0.3 seconds until it reaches full volume.
+        while (downs.Count > 0 && downs[0].volume > 0) {
+            foreach (AudioSource var in downs) {
+                var.volume -= startVolume * Time.deltaTime / FadeTime;
+            }
             yield return null;
         }
-        downOne.Stop();
-        downTwo.Stop();
+        foreach (AudioSource var in downs) {
+            var.Stop();
+        }
 
         while (MusicSource.volume < 1.0f) {
             MusicSource.volume += 0.1f * Time.deltaTime / FadeTime;

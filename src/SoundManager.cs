@@ -37,6 +37,22 @@ public class SoundManager : MonoBehaviour {
         Singleton<PlayerManager>.Instance.OnChangePlayerExperience += PlayerManager_Instance_OnChangePlayerExperience;
     }
 
+    // The events are static or on singletons that outlive this object, so a destroyed SoundManager
+    // removes its handlers.
+    void OnDestroy() {
+        PopupBaseController.OnPopupToggling -= PopupBaseController_OnPopupToggling;
+        SimpleOrdersPopupController.OnOrderCompleted -= SimpleOrdersPopupController_OnOrderCompleted;
+        ClickBuildingController.OnBuildingOpen -= ClickBuildingController_OnBuildingOpen;
+        BuildingController.OnBuildingProducedProduct -= BuildingController_OnBuildingProducedProduct;
+        if (Singleton<FlyingCurrenciesEventsManager>.Instance != null) {
+            Singleton<FlyingCurrenciesEventsManager>.Instance.OnCurrencyReachedDestination -= FlyingCurrenciesEventsManager_Instance_OnCurrencyReachedDestination;
+            Singleton<FlyingCurrenciesEventsManager>.Instance.OnExpReachedDestination -= FlyingCurrenciesEventsManager_Instance_OnExpReachedDestination;
+        }
+        if (Singleton<PlayerManager>.Instance != null) {
+            Singleton<PlayerManager>.Instance.OnChangePlayerExperience -= PlayerManager_Instance_OnChangePlayerExperience;
+        }
+    }
+
 
     private void PlayerManager_Instance_OnChangePlayerExperience(long newExperience, long deltaExperience, int level, bool didWeChangeOfLevel, Vector3? worldPositionChangeOrigin = null) {
       weLevelUp = didWeChangeOfLevel;

@@ -23,7 +23,7 @@ public class SettingsTests
         Popups();
         if (audio != null)
             return;
-        audio = Audio("SFX1", "SFX2", "SFX3", "Music1", "Music2", "Music3", "Unique1");
+        audio = Audio("SFX1", "SFX2", "SFX3", "Music1", "Music2", "Music3", "Music4", "Unique1");
         audio.gameObject.AddComponent<SoundManager>();
         mixer = Get<AudioMixer>(audio, "masterMixer");
         Assert.True(EngineHost.RunUntil(() => AudioManager.Instance.IsReady(), 5f));
@@ -235,6 +235,14 @@ public class SettingsTests
         Assert.Contains(Playing("SFX"), a => a.clip.name == "ClosePopup");
         FlyingCurrenciesEventsManager.Instance.TriggerCurrencyReceivedEvent("COIN");
         Assert.Contains(Playing("SFX"), a => a.clip.name == "CurrencyEarned");
+        // The SoundManager of a scene that was left plays nothing more: one event, one sound.
+        SoundManager left = new GameObject("LeftSceneSounds").AddComponent<SoundManager>();
+        EngineHost.Run(2);
+        UnityEngine.Object.Destroy(left.gameObject);
+        EngineHost.Run(1);
+        Playing("SFX").ForEach(a => a.Stop());
+        FlyingCurrenciesEventsManager.Instance.TriggerCurrencyReceivedEvent("COIN");
+        Assert.Equal("CurrencyEarned", Assert.Single(Playing("SFX")).clip.name);
 
         // Muted from the settings: no effect plays, a music request waits and plays once music is back on,
         // cross-fading from the track that was playing.
@@ -259,6 +267,13 @@ public class SettingsTests
         EngineHost.RunFor(1f);
         Assert.NotSame(music[0], Assert.Single(Playing("Music")));
         Assert.Equal("music_03", Playing("Music")[0].clip.name);
+        // Each new track, on whichever of the four music channels, leaves only itself playing.
+        for (int i = 0; i < 4; i++)
+        {
+            AudioManager.Instance.PlayMusic("music_03");
+            EngineHost.RunFor(1f);
+            Assert.Single(Playing("Music"));
+        }
     }
 
     [Fact]
