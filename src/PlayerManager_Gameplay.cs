@@ -240,7 +240,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// </summary>
 	void ActualSave()
 	{
-		player.LastSavedTime = DateTime.Now;
+		player.LastSavedTime = DateTime.UtcNow;
 		BinarySerializer.WriteToBinaryFile<PlayerData>(pathToPlayerJSON, player);
 		someonCalledSave = false;
 	}
@@ -250,7 +250,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// </summary>
 	void PreparePlayerToSave()
 	{
-		if((DateTime.Now -player.LastSavedTime).TotalSeconds <0 && !player.isCheating)
+		if((DateTime.UtcNow -player.LastSavedTime.ToUniversalTime()).TotalSeconds <0 && !player.isCheating)
 		{
 			player.isCheating = true;
 		}

@@ -9,12 +9,14 @@ using Xunit;
 public class ResumeTests
 {
     // Runs until the game has left the splash for its first scene, then ends the host's input (it quits and saves).
-    static string Start(string dataDir)
+    static string Start(string dataDir, string timeZone = null)
     {
         ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --data \"" + dataDir + "\"");
         psi.RedirectStandardOutput = true;
         psi.RedirectStandardInput = true;
         psi.Environment["HTTP_PROXY"] = "http://127.0.0.1:9";
+        if (timeZone != null)
+            psi.Environment["TZ"] = timeZone;
         using (Process p = Process.Start(psi))
         {
             StringBuilder output = new StringBuilder();
@@ -70,12 +72,13 @@ public class ResumeTests
         string save = Path.Combine(data, "heolcr.srm");
         File.WriteAllText(save, JsonConvert.SerializeObject(FinishedTutorial(77)));
 
-        Assert.Contains("COIN=77", Start(data));
+        Assert.Contains("COIN=77", Start(data, "Etc/GMT-2"));
         Assert.NotEqual('{', File.ReadAllText(save)[0]);
-        string second = Start(data);
+        string second = Start(data, "Etc/GMT-1"); // the phone's clock stepped back an hour: daylight saving ended
         Assert.Contains("save file in " + data + ": found", second);
         Assert.Contains("active scene: GridScene", second);
         Assert.Contains("COIN=77", second);
+        Assert.False(BinarySerializer.ReadFromBinaryFile<PlayerData>(save).isCheating);
     }
 
     [Fact]
