@@ -28,16 +28,22 @@ public class RotateAnimationBehaviour : MonoBehaviour
       infiniteSequence = DOTween.Sequence();
       infiniteSequence.SetLoops(-1);
     }
+    else
+    {
+      // A later enable plays the sequence built on the first one.
+      StartRotation();
+      return;
+    }
 
     // Negative z turns clockwise in Unity. With 90 and clockwise, the first three steps target
-    // -90, -180 and -270 added to this transform's localRotation.z, and the last targets 0.
+    // -90, -180 and -270 added to the starting z angle of objectToRotate, and the last targets 0.
     float realRotation = clockwise ? -rotationPerSecond : rotationPerSecond;
 
-    Tweener firstStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, transform.localRotation.z + realRotation), rotationDuration, RotateMode.FastBeyond360).SetEase(easeMode);
+    Tweener firstStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, objectToRotate.transform.localRotation.eulerAngles.z + realRotation), rotationDuration, RotateMode.FastBeyond360).SetEase(easeMode);
 
-    Tweener secondStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, transform.localRotation.z + (realRotation * 2.0f)), rotationDuration, RotateMode.FastBeyond360).SetEase(easeMode);
+    Tweener secondStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, objectToRotate.transform.localRotation.eulerAngles.z + (realRotation * 2.0f)), rotationDuration, RotateMode.FastBeyond360).SetEase(easeMode);
 
-    Tweener thirdStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, transform.localRotation.z + (realRotation * 3.0f)), rotationDuration, RotateMode.FastBeyond360).SetEase(easeMode);
+    Tweener thirdStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, objectToRotate.transform.localRotation.eulerAngles.z + (realRotation * 3.0f)), rotationDuration, RotateMode.FastBeyond360).SetEase(easeMode);
 
     Tweener lastStepTween = objectToRotate.transform.DOLocalRotate(new Vector3(0, 0, 0), rotationDuration, RotateMode.FastBeyond360).SetEase(Ease.InOutElastic);
 
@@ -62,7 +68,7 @@ public class RotateAnimationBehaviour : MonoBehaviour
   {
     if (infiniteSequence != null)
     {
-      infiniteSequence.Kill();
+      infiniteSequence.Pause();
     }
   }
 

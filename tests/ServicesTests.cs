@@ -93,13 +93,35 @@ public class ServicesTests
         data.starterPackEndTime = end;
 
         PopupBuyLimitedOffer offer = Popup<PopupBuyLimitedOffer>("PopupBuyLimitedOffer", (p, t) =>
-            Set(Wire(p, t, "price", "limitedOfferButton"), "timerBehaviour", p.gameObject.AddComponent<TimerBehaviour>()));
+        {
+            Set(Wire(p, t, "price", "limitedOfferButton", "livingClock"), "timerBehaviour", p.gameObject.AddComponent<TimerBehaviour>());
+            Set(Get<RotateAnimationBehaviour>(p, "livingClock"), "objectToRotate", Get<RotateAnimationBehaviour>(p, "livingClock").gameObject);
+        });
         Text price = Get<Text>(offer, "price");
         GameObject buy = Get<GameObject>(offer, "limitedOfferButton");
+        Transform clock = Get<RotateAnimationBehaviour>(offer, "livingClock").transform;
+        Func<float, float> turns = seconds =>
+        {
+            float from = clock.localRotation.eulerAngles.z;
+            EngineHost.RunFor(seconds);
+            return Math.Abs((clock.localRotation.eulerAngles.z - from + 540) % 360 - 180);
+        };
         offer.ToggleVisibility();
         EngineHost.Run(3);
         Assert.Equal("$0.99", price.text);
         Assert.True(buy.activeSelf);
+        Assert.True(turns(0.25f) > 10f); // the clock turns
+
+        // The countdown reaches zero: the offer closes and its clock stops; the next opening turns it again.
+        Get<TimerBehaviour>(offer, "timerBehaviour").ForceFinish();
+        Assert.True(EngineHost.RunUntil(() => !offer.IsVisible(), 1f));
+        Assert.Equal(0f, turns(0.25f));
+        offer.ToggleVisibility();
+        EngineHost.Run(1);
+        Assert.True(buy.activeSelf);
+        Assert.True(turns(0.25f) > 10f);
+        EngineHost.RunFor(1f);
+        Assert.True(turns(0.25f) > 10f);
 
         bool otherRang = false;
         TimerBehaviour other = new GameObject("OtherCountdown").AddComponent<TimerBehaviour>();

@@ -75,7 +75,7 @@ namespace DG.Tweening
         {
             foreach (Tween t in running.ToArray())
             {
-                if (!t.active || t.sequenced)
+                if (!t.active || t.sequenced || t.paused)
                 {
                     continue;
                 }
@@ -126,7 +126,7 @@ namespace DG.Tweening
         internal int loops = 1, doneLoops;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
-        internal bool active = true, locked, started, sequenced, childDone;
+        internal bool active = true, locked, started, sequenced, childDone, paused;
 
         internal abstract void Startup();
 

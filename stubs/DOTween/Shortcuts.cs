@@ -271,9 +271,16 @@ namespace DG.Tweening
             }
         }
 
-        // Tweens play as soon as they are made and nothing here pauses them, so there is nothing to resume.
+        // Tweens play as soon as they are made; Pause holds one where it is until Play resumes it.
         public static T Play<T>(this T t) where T : Tween
         {
+            t.paused = false;
+            return t;
+        }
+
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            t.paused = true;
             return t;
         }
     }
