@@ -23,7 +23,7 @@ public class ActivateRandomChildObjectController : MonoBehaviour
                 }
             }
 
-            System.Random gen = new System.Random();
+            System.Random gen = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
             int prob = gen.Next(childCount);
             transform.GetChild(prob).gameObject.SetActive(true);
         }

@@ -29,6 +29,7 @@ public class Bow3WebClient : Singleton<Bow3WebClient>
 		yield return webClientObject;
 
 		callback(webClientObject);
+		webClientObject.Dispose();
 	}
 
     public static bool IsResponseValid(string res)
@@ -37,8 +38,14 @@ public class Bow3WebClient : Singleton<Bow3WebClient>
 			return false;
 		}
 		else{
-			var response = JsonConvert.DeserializeObject<WebBaseResponse>(res);
-			return response.success;
+			try{
+				var response = JsonConvert.DeserializeObject<WebBaseResponse>(res);
+				return response != null && response.success;
+			}
+			catch(JsonException){
+				// A body that is not JSON, such as an error page, is no valid response.
+				return false;
+			}
 		}
     }
 }

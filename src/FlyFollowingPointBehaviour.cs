@@ -13,6 +13,7 @@ public class FlyFollowingPointBehaviour : MonoBehaviour
         this.destination = _destination;
         this.timeToDestination = _timeToDestination;
         this.onReachDestination = _onReachDestination;
+        this.acumTime = 0;
     }
 
     void Update()

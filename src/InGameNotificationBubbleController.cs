@@ -66,7 +66,7 @@ public class InGameNotificationBubbleController : MonoBehaviour {
         if (animationBehavior != null) {
             animationBehavior.TriggerTadaAnimation(true);
         } else {
-            iconColor = Color.clear;
+            bubbleImage.color = Color.clear;
         }
     }
 }

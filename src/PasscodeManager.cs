@@ -15,13 +15,13 @@ public class PasscodeManager : Singleton<PasscodeManager>
 	}
 	
     public void CheckPasscode(string passcode, Action<PasscodeStatus> callback) {
-		// check empty or null
-		if(string.IsNullOrEmpty(passcode)) {
+		// check empty, null or whitespace only
+		if(string.IsNullOrWhiteSpace(passcode)) {
 			callback(PasscodeStatus.INVALID);
 			return;
 		}
 
-		// Trimmed after the empty check, so whitespace-only input continues as an empty code.
+		// Trimmed after the check, which has already refused whitespace-only input.
 		passcode = passcode.Trim();
 
 

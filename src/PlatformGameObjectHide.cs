@@ -11,7 +11,7 @@ public class PlatformGameObjectHide : MonoBehaviour
     void Start()
     {
         //Detect wrong platform DESTROY on this platform
-        if (platform == Platform.IOS)
+        if ((platform == Platform.IOS) != (Application.platform == RuntimePlatform.IPhonePlayer))
         {
             Destroy(this.gameObject);
         }

@@ -163,14 +163,14 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	#region PlayerManagement
 
 	/// <summary>
-	/// The save file sits in persistentDataPath; when it is missing there, older copies are pulled
-	/// in from the Android internal or external files folders before Start reads it.
+	/// The save file sits in persistentDataPath; when it is missing there on Android, older copies
+	/// are pulled in from the internal or external files folders before Start reads it.
 	/// </summary>
 	void Awake()
 	{
 		fileName = "heolcr.srm";
 		pathToPlayerJSON = Path.Combine(Application.persistentDataPath, fileName);
-		if(!File.Exists(pathToPlayerJSON)) CheckAndFixTheFuckedUpPath();	
+		if(!File.Exists(pathToPlayerJSON) && Application.platform == RuntimePlatform.Android) CheckAndFixTheFuckedUpPath();	
 	}
 
 	public bool IsReady() { return ready;}

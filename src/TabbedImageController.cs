@@ -49,7 +49,7 @@ public class TabbedImageController : MonoBehaviour
     {
         foreach (GameObject tab in tabs)
         {
-            tab.SetActive(false);
+            if (tab != null) tab.SetActive(false);
         }
     }
 }

@@ -30,6 +30,8 @@ public class ThrowSimulation : MonoBehaviour
         Projectile.position = myTransform.position + new Vector3(0, 0.0f, 0);
         // Calculate distance to target
         float target_Distance = Vector3.Distance(Projectile.position, Target.position);
+        // The throw heads for the target, whichever way it lies.
+        Vector3 toTarget = (Target.position - Projectile.position) / target_Distance;
 
         // Calculate the velocity needed to throw the object to the target at specified angle.
         float projectile_Velocity = target_Distance / (Mathf.Sin(2 * firingAngle * Mathf.Deg2Rad) / gravity);
@@ -45,8 +47,9 @@ public class ThrowSimulation : MonoBehaviour
 
         while (elapse_time < flightDuration)
         {
-            // Only x and y change, so the arc lies in the local xy plane of the projectile.
-            Projectile.Translate(Vx * Time.deltaTime, (Vy - (gravity * elapse_time)) * Time.deltaTime, 0);
+            // Vx carries the projectile toward the target and Vy along world y, so the arc lies in
+            // the vertical plane through the target.
+            Projectile.position += toTarget * (Vx * Time.deltaTime) + new Vector3(0, (Vy - (gravity * elapse_time)) * Time.deltaTime, 0);
             
             elapse_time += Time.deltaTime;
 

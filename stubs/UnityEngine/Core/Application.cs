@@ -25,6 +25,12 @@ namespace UnityEngine
             }
         }
 
+        // The stand-in phone is an Android phone (its Android bridge answers).
+        public static RuntimePlatform platform
+        {
+            get { return RuntimePlatform.Android; }
+        }
+
         public static SystemLanguage systemLanguage
         {
             get { return EngineHost.SystemLanguage; }

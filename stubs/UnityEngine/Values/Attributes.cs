@@ -88,6 +88,11 @@ namespace UnityEngine
         Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
     }
 
+    public enum RuntimePlatform
+    {
+        IPhonePlayer = 8, Android = 11
+    }
+
     public enum TextAnchor
     {
         UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
