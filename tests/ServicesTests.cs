@@ -112,10 +112,19 @@ public class ServicesTests
         Assert.True(buy.activeSelf);
         Assert.True(turns(0.25f) > 10f); // the clock turns
 
-        // The countdown reaches zero: the offer closes and its clock stops; the next opening turns it again.
-        Get<TimerBehaviour>(offer, "timerBehaviour").ForceFinish();
+        // Closed and opened again, then the countdown reaches zero, once: the offer closes and its clock stops; the
+        // next opening turns it again.
+        offer.ToggleVisibility();
+        EngineHost.RunFor(0.5f);
+        offer.ToggleVisibility();
+        EngineHost.Run(1);
+        int rang = 0;
+        TimerBehaviour countdown = Get<TimerBehaviour>(offer, "timerBehaviour");
+        countdown.OnTimerReachedZero += () => rang++;
+        countdown.ForceFinish();
         Assert.True(EngineHost.RunUntil(() => !offer.IsVisible(), 1f));
-        Assert.Equal(0f, turns(0.25f));
+        Assert.Equal(0f, turns(0.6f));
+        Assert.Equal(1, rang);
         offer.ToggleVisibility();
         EngineHost.Run(1);
         Assert.True(buy.activeSelf);
