@@ -144,14 +144,14 @@ public class ProgressTests : IDisposable
         // An XP counter whose screen has gone is no longer called when experience lands.
         ExperienceReceivedListener gone = Spawn<ExperienceReceivedListener>("GoneXP", l => Get<List<AnimationApplierController>>(l, "objectsToAnimate")
             .Add(Txt(l.transform, "Tally").gameObject.AddComponent<TallyNumbersAnimationApplierController>()));
-        Text tally = gone.GetComponentInChildren<Text>();
+        Text xpTally = gone.GetComponentInChildren<Text>();
         EngineHost.Run(2);
         UnityEngine.Object.Destroy(gone.gameObject);
         EngineHost.Run(1);
-        tally.text = "5";
+        xpTally.text = "5";
         FlyingCurrenciesEventsManager.Instance.TriggerExpReceivedEvent((int)pm.GetPlayerExperience(), 0);
         EngineHost.RunFor(0.5f);
-        Assert.Equal("5", tally.text);
+        Assert.Equal("5", xpTally.text);
     }
 
     [Fact]
