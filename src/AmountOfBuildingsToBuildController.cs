@@ -49,6 +49,16 @@ public class AmountOfBuildingsToBuildController : MonoBehaviour
         CheckBuildings();
     }
 
+    private void OnDisable()
+    {
+        // The next enable subscribes again.
+        BuildingController.OnBuildingPlaced -= BuildingController_OnBuildingPlaced;
+        if (Singleton<PlayerManager>.Instance != null)
+            Singleton<PlayerManager>.Instance.OnChangePlayerExperience -= PlayerManager_OnChangePlayerExperience;
+        if (Singleton<GridController>.Instance != null)
+            Singleton<GridController>.Instance.OnGridPlaced -= Init;
+    }
+
     private void CheckBuildings()
     {
         // QUE BUILDINGS SE PUEDEN CONSTRUIR:

@@ -28,6 +28,13 @@ public class AutoShowHideIfSeen : MonoBehaviour
         goc = GetComponent<GridObjectController>();
     }
 
+    void OnDestroy()
+    {
+        DragCameraController.OnChangeCameraPosition -= CheckIfSeen;
+        if (Singleton<GridController>.Instance != null)
+            Singleton<GridController>.Instance.OnGridPlaced -= GridInitialized;
+    }
+
     public void GridInitialized()
     {
         transforms.Clear();

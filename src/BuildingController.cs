@@ -183,20 +183,23 @@ public class BuildingController : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the offset to the current positions, so every call shifts them again;
-    /// StopMovingBuilding calls it after each move.
+    /// Shifts the timer anchor and the place button by the offset once, during Init (they move with
+    /// the building after that); the centre is recomputed on every call, as StopMovingBuilding calls
+    /// it after each move.
     /// </summary>
     public void FixObjectPositioningThroughCollider()
     {
-        this.timerPositionReference.transform.position = new Vector3(this.timerPositionReference.transform.position.x + collider.offset.x,
-                                                  this.timerPositionReference.transform.position.y + collider.offset.y,
-                                                  this.timerPositionReference.transform.position.z);
-        this.PlaceBuildingGO.transform.position = new Vector3(this.PlaceBuildingGO.transform.position.x + collider.offset.x,
-                                                              this.PlaceBuildingGO.transform.position.y - building.size_y / 2,
-                                                              this.PlaceBuildingGO.transform.position.z);
-        
-        // The y offset is subtracted here but added for the timer anchor.
-        this.centerPosition = new Vector3(transform.position.x + collider.offset.x, transform.position.y - collider.offset.y, transform.position.z);
+        if (!initialized)
+        {
+            this.timerPositionReference.transform.position = new Vector3(this.timerPositionReference.transform.position.x + collider.offset.x,
+                                                      this.timerPositionReference.transform.position.y + collider.offset.y,
+                                                      this.timerPositionReference.transform.position.z);
+            this.PlaceBuildingGO.transform.position = new Vector3(this.PlaceBuildingGO.transform.position.x + collider.offset.x,
+                                                                  this.PlaceBuildingGO.transform.position.y - building.size_y / 2,
+                                                                  this.PlaceBuildingGO.transform.position.z);
+        }
+
+        this.centerPosition = new Vector3(transform.position.x + collider.offset.x, transform.position.y + collider.offset.y, transform.position.z);
 
     }
 
@@ -224,7 +227,7 @@ public class BuildingController : MonoBehaviour
 
         if(this.sortingGroup != null)
         {
-            this.sortingGroup.sortingOrder = 0;
+            this.sortingGroup.sortingOrder = 4;
         }
     }
 

@@ -458,10 +458,10 @@ public partial class PlayerManager : Singleton<PlayerManager>
 
 	void AddDefaultbuildings()
 	{
-		// The filter matches every entry with non-empty middle, including "b", which then matches
-		// no building or deco and is skipped.
+		// The filter matches every entry of the current factory with non-empty middle, including
+		// "b", which then matches no building or deco and is skipped.
 		foreach (var gridElement in Singleton<DAO>.Instance.data.Minigame.Grid.Where(
-			x => !string.IsNullOrEmpty(x.middle) || x.middle != "b"))
+			x => x.factory_id == player.currentFactory && (!string.IsNullOrEmpty(x.middle) || x.middle != "b")))
 		{
 				
 			

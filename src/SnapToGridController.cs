@@ -205,7 +205,7 @@ public class SnapToGridController : MonoBehaviour
 	}
 
 	public void OnStopDragging() {
-		if (!buildingController.CanBeMoved()) {
+		if (!buildingController.CanBeMoved() && !forcedInteraction) {
 			StopInteraction();
 			return;
 		}

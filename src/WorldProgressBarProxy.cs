@@ -31,7 +31,7 @@ public class WorldProgressBarProxy : MonoBehaviour
         WorldProgressBarController wpbc = null;
         // Falls back to the first collider under the asset when none is assigned; with neither, no
         // bar is made and null is returned.
-        var bc2d = boxForProgressBar ?? parentAsset.GetComponentInChildren<BoxCollider2D>();
+        var bc2d = boxForProgressBar != null ? boxForProgressBar : parentAsset.GetComponentInChildren<BoxCollider2D>();
         if (bc2d != null)
         {
             var go = AssetHelper.InstantiateAsset<GameObject>(worldProgressBarPrefab,

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -77,6 +78,48 @@ public class BuildingsTests
         Input.SetTouches();
         Assert.Equal(2f, cam.orthographicSize);
         cam.orthographicSize = 5;
+
+        // A culling object taken away (as on a scene change) is no longer called when the camera moves.
+        GameObject culled = new GameObject("Culled");
+        culled.AddComponent<AutoShowHideIfSeen>();
+        EngineHost.Run(1);
+        UnityEngine.Object.Destroy(culled);
+        EngineHost.Run(1);
+        string error = null;
+        Action<string, string> log = (kind, text) => { if (kind == "Error" && text.Contains("Culled")) error = text; };
+        EngineHost.LogMessage += log;
+        cam.transform.position += new Vector3(0, 2, 0);
+        EngineHost.Run(1);
+        EngineHost.LogMessage -= log;
+        cam.transform.position -= new Vector3(0, 2, 0);
+        Assert.Null(error);
+    }
+
+    [Fact]
+    public void J04_AFactorysGridIsFilledFromItsOwnRowsOnly()
+    {
+        Map();
+        PlayerData player = Pm.player;
+        string current = player.currentFactory;
+        Factory second = new Factory { id = "FACTORY_0002" };
+        global::Grid cell = new global::Grid { factory_id = second.id, pos_x = 0, pos_y = 0 };
+        DAO.Instance.data.Areas.Factory.Add(second);
+        DAO.Instance.data.Minigame.Grid.Add(cell);
+        player.factories.Add(second.id, new FactoryData(second.id));
+        player.currentFactory = second.id;
+        try
+        {
+            Pm.InitGrid();
+            Assert.Equal(new[] { "" }, player.factories[second.id].columnPositionAndContent.Single().Value);
+        }
+        finally
+        {
+            player.currentFactory = current;
+            player.factories.Remove(second.id);
+            DAO.Instance.data.Areas.Factory.Remove(second);
+            DAO.Instance.data.Minigame.Grid.Remove(cell);
+            Pm.SavePlayer();
+        }
     }
 
     [Fact]
@@ -107,6 +150,15 @@ public class BuildingsTests
 
             Menu.FilterList("DECORATION");
             Assert.True(fountain.gameObject.activeSelf && !sawmill.gameObject.activeSelf);
+
+            // A build button taken away (as on a scene change) is no longer called when a building is placed.
+            AmountOfBuildingsToBuildController gone = Spawn<AmountOfBuildingsToBuildController>("GoneButton", a => Set(a, "bubbleNotificationContainer",
+                Go("Bubble", a.transform), "inGameNotificationProxy", a.gameObject.AddComponent<InGameNotificationBubbleProxy>()));
+            EngineHost.Run(2);
+            UnityEngine.Object.Destroy(gone.gameObject);
+            EngineHost.Run(1);
+            Delegate placed = (Delegate)typeof(BuildingController).GetField("OnBuildingPlaced", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(placed.GetInvocationList(), d => d.Target == (object)gone);
         }
         finally
         {
@@ -175,6 +227,20 @@ public class BuildingsTests
         Assert.Equal(stored + 1, Pm.GetAmountOfThisBuildStored("fountain"));
         Assert.Equal(placed - 1, Pm.GetAmountOfThisBuildPlaced("fountain"));
         Assert.Equal("", Cell((int)at.x, (int)at.y));
+
+        // A building two cells wide keeps its timer anchor in place however often it is moved.
+        BuildingController workshop = Placed("workshop");
+        EngineHost.Run(1);
+        Transform cam = Camera.main.transform;
+        Vector3 view = cam.position, anchor = workshop.timerPositionReference.position - workshop.transform.position;
+        cam.position = new Vector3(workshop.transform.position.x, workshop.transform.position.y, view.z);
+        for (int i = 0; i < 2; i++)
+        {
+            LongPress(workshop);
+            Drag(workshop, workshop.transform.position, false);
+        }
+        cam.position = view;
+        Assert.Equal(anchor, workshop.timerPositionReference.position - workshop.transform.position);
     }
 
     [Fact]
