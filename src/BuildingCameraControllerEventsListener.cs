@@ -120,12 +120,10 @@ public class BuildingCameraControllerEventsListener : MonoBehaviour
         buildingsGroup.Clear();
     }
 
-    /// <summary>
-    /// Popup events are static and are not unsubscribed here, so they can still call into a
-    /// destroyed listener.
-    /// </summary>
     private void OnDestroy()
     {
+        PopupBaseController.OnPopupToggling -= PopupBaseController_OnPopupToggling;
+        PopupBaseController.OnPopupClose -= PopupBaseController_OnPopupClose;
         if (Singleton<BuildingEventsManager>.Instance != null)
         {
             Singleton<BuildingEventsManager>.Instance.OnProductiveBuildingTapped -= MoveCameraToCenterBuilding;

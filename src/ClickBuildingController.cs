@@ -122,7 +122,8 @@ public class ClickBuildingController : Singleton<ClickBuildingController>
     {
         var phase = BuildingHelper.GetBuildingPhase(instanceId);
 
-        if (phase != BuildingPhase.OPERATIVE)
+        // Decorations had their tap event fired already by ClickOnbuilding.
+        if (phase != BuildingPhase.OPERATIVE && building.typeEnum == BuildingType.PRODUCTION)
         {
             Singleton<BuildingEventsManager>.Instance.TriggerProductiveBuildingTap(building.id, instanceId, bc.assetContainer.transform);
         }

@@ -71,6 +71,7 @@ public class GridController : Singleton<GridController>
         }
         var counter = 0;
         var grid = Singleton<DAO>.Instance.data.Minigame.Grid.Where(x => x.factory_id == Singleton<PlayerManager>.Instance.GetCurrentFactory()).ToList();
+        gridMaxX = gridMaxY = 0;
         // Each column key is x; the position within the column's list is y, so list order fixes
         // each cell's row.
         foreach (var kvp in Singleton<PlayerManager>.Instance.GetGridForFactory(factory.id).columnPositionAndContent)
@@ -201,7 +202,7 @@ public class GridController : Singleton<GridController>
     /// </summary>
     const int gridPadding = 6;
     /// <summary>
-    /// With gridMaxX 9 and gridMaxY 5: left covers x -6..-1, right x 10..14, bottom x -6..14 with y
+    /// With gridMaxX 9 and gridMaxY 5: left covers x -6..-1, right x 10..15, bottom x -6..15 with y
     /// -6..-1, top x 0..9 with y 5..10; y runs 0..10 on the sides.
     /// </summary>
     private void FillNonViewableArea()
@@ -214,7 +215,7 @@ public class GridController : Singleton<GridController>
                 instance.transform.SetParent(NonViewableArea.transform);
             }
         }
-        for (int i = gridMaxX + 1; i < gridMaxX + gridPadding; i++)//right
+        for (int i = gridMaxX + 1; i <= gridMaxX + gridPadding; i++)//right
         {
             for (int j = 0; j < gridMaxY + gridPadding; j++)
             {
@@ -222,7 +223,7 @@ public class GridController : Singleton<GridController>
                 instance.transform.SetParent(NonViewableArea.transform);
             }
         }
-        for (int i = -gridPadding; i < gridMaxX + gridPadding; i++)//bottom
+        for (int i = -gridPadding; i <= gridMaxX + gridPadding; i++)//bottom
         {
             for (int j = -gridPadding; j < 0; j++)
             {
