@@ -9,7 +9,7 @@ using Xunit;
 public class ResumeTests
 {
     // Runs until the game has left the splash for its first scene, then ends the host's input (it quits and saves).
-    static string Start(string dataDir, string timeZone = null)
+    internal static string Start(string dataDir, string timeZone = null)
     {
         ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --data \"" + dataDir + "\"");
         psi.RedirectStandardOutput = true;

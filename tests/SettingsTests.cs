@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -135,15 +134,7 @@ public class SettingsTests
             string dir = Path.Combine(Path.GetTempPath(), "game-lang-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.Copy(Path.Combine(GameWorld.DataDir, "playerprefs.json"), Path.Combine(dir, "playerprefs.json"));
-            ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" --seconds 3 --data \"" + dir + "\"");
-            psi.RedirectStandardOutput = true;
-            psi.Environment["HTTP_PROXY"] = "http://127.0.0.1:9";
-            using (Process host = Process.Start(psi))
-            {
-                string output = host.StandardOutput.ReadToEnd();
-                host.WaitForExit();
-                Assert.Contains("[host] language: Spanish", output);
-            }
+            Assert.Contains("[host] language: Spanish", ResumeTests.Start(dir));
         }
         finally
         {
