@@ -249,9 +249,9 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	List<string> achievementsAchievedNotified = new List<string>();
 	public void CheckAchievementsAchieved(ActionType _type)
 	{
-		foreach (Achievement achi in GetAchievementsToFullfill())
+		foreach (Achievement achi in GetAchievementsAchieved())
 		{
-			if (achi.IsAchievementOfType(_type) && achievementsAchievedNotified.IndexOf(achi.id) == -1 && achi.isFullfilled && GetClaimedAchievementIds().IndexOf(achi.id) == -1) 
+			if (achi.IsAchievementOfType(_type) && achievementsAchievedNotified.IndexOf(achi.id) == -1) 
 			{
 				TriggerAchievementAchieved(achi);
 			}
