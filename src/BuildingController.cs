@@ -341,7 +341,7 @@ public class BuildingController : MonoBehaviour
         {
             int count = 0;
 
-            bool p = false;
+            bool runningSlotFound = false;
             Slot slotTimer = null;
             foreach (Slot slot in Singleton<PlayerManager>.Instance.GetSlotToBeCompleted(instanceId))
             {
@@ -352,10 +352,10 @@ public class BuildingController : MonoBehaviour
                 }
                 else
                 {
-                    if (!p)
+                    if (!runningSlotFound)
                     {
                         slotTimer = slot;
-                        p = true;
+                        runningSlotFound = true;
                     }
                 }
             }
@@ -595,8 +595,8 @@ public class BuildingController : MonoBehaviour
         this.sortingGroup.sortingLayerName = "Minigame";
         this.sortingGroup.sortingOrder = 4;
         // The place button shows only when nothing is beneath and the building is not yet placed.
-        bool e = snapToGridController.CheckAndPaintSpriteInRedIfSomethingIsBeneath(forced);
-        if (!e && !IsBuildingPlaced())
+        bool somethingBeneath = snapToGridController.CheckAndPaintSpriteInRedIfSomethingIsBeneath(forced);
+        if (!somethingBeneath && !IsBuildingPlaced())
             PlaceBuildingGO.SetActive(true);
 
     }
