@@ -440,9 +440,9 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			var factory = Singleton<DAO>.Instance.data.Areas.Factory.FirstOrDefault(x => x.id == PlayerManager.Instance.GetCurrentFactory());
 			if(factory == null) {Debug.LogError("Error on initializing the grid"); return;}
 
-			var actualFactories = Singleton<DAO>.Instance.data.Minigame.Grid.Where(x => x.factory_id == factory.id).ToList();
+			var factoryCells = Singleton<DAO>.Instance.data.Minigame.Grid.Where(x => x.factory_id == factory.id).ToList();
 
-			foreach (var item in actualFactories)
+			foreach (var item in factoryCells)
 			{
 				if(!player.factories[factoryId].columnPositionAndContent.ContainsKey(item.pos_x))
 					player.factories[factoryId].columnPositionAndContent.Add(item.pos_x, new List<string>(100));
@@ -518,11 +518,11 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// </summary>
 	public string AddNewBuilding(string buildingId, List<Vector2> positions, bool placed = true)
 	{
-		var firstTime  = false;
+		var firstPositionDone  = false;
 		var result = string.Empty;
 		foreach (var p in positions)
 		{
-			if(firstTime)
+			if(firstPositionDone)
 			{
 				buildingId = "b";
 			}
@@ -541,7 +541,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			
 			player.factories[player.currentFactory].columnPositionAndContent[(int)p.x][(int)p.y] = buildingId;
 			Singleton<GridController>.Instance.UseSpace((int)p.x,(int)p.y);
-			firstTime = true;
+			firstPositionDone = true;
 		}
 		SavePlayer();
 		return result;
