@@ -19,23 +19,23 @@ public class GridObjectController : MonoBehaviour
 
     #region Fields
 
+    private int column;
     private int row;
-    private int col;
     private bool used;
     #endregion
 
     /// <summary>
-    /// row holds the x column and col the y position, as passed by GridController; the label prints
-    /// them as "y - x".
+    /// column holds x and row holds y, as passed by GridController; the label prints them as
+    /// "y - x".
     /// </summary>
-    public void Init(int row, int col, Grid gridElement)
+    public void Init(int column, int row, Grid gridElement)
     {
+        this.column = column;
         this.row = row;
-        this.col = col;
         AssetHelper.InstantiateAsset(gridElement.floor, floor, false);
         var text = GetComponentInChildren<TextMesh>();
         if (text != null)
-            text.text = this.col + " - " + this.row;
+            text.text = this.row + " - " + this.column;
 
         // Subscribes to static and singleton events; nothing here unsubscribes.
         SnapToGridController.OnStartDraggingGrid += SnapToGridController_OnStartDraggingGrid;
@@ -46,8 +46,8 @@ public class GridObjectController : MonoBehaviour
 
     private void Instance_OnGridObjectUsed(int x, int y)
     {
-        // Matches the x,y passed to AddBuilding against this cell's row and col.
-        if (row == x && col == y)
+        // Matches the x,y passed to AddBuilding against this cell's column and row.
+        if (column == x && row == y)
         {
             used = true;
         }
