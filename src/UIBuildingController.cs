@@ -212,8 +212,8 @@ public class UIBuildingController : MonoBehaviour
         else
         {
             // Once the building exists, further drag moves are passed to its grid snapping.
-            SnapToGridController bcp = bc.GetComponent<SnapToGridController>();
-            bcp.OnDragging();
+            SnapToGridController snapToGridController = bc.GetComponent<SnapToGridController>();
+            snapToGridController.OnDragging();
         }
     }
 
@@ -241,8 +241,8 @@ public class UIBuildingController : MonoBehaviour
             return;
         }
         dragSuccess = false;
-        SnapToGridController bcp = bc.GetComponent<SnapToGridController>();
-        bcp.OnStopDragging();
+        SnapToGridController snapToGridController = bc.GetComponent<SnapToGridController>();
+        snapToGridController.OnStopDragging();
         UnMockUIDragging();
     }
 
