@@ -189,11 +189,11 @@ public class ClickBuildingController : Singleton<ClickBuildingController>
         {
             yield break;
         }
-        var c = Singleton<DAO>.Instance.data.Parameters.Currency.Where((x) => x.id == speedUpCurrencyKVP.Key).FirstOrDefault();
+        var currency = Singleton<DAO>.Instance.data.Parameters.Currency.Where((x) => x.id == speedUpCurrencyKVP.Key).FirstOrDefault();
         var currencyCost = speedUpCurrencyKVP.Value;
 
         PopupHelper.OpenSpeedUpPopup("item_speed_up_constructing_building_title", building.building_name,
-                    c, currencyCost, "order_speed_up_button_get_new_order_cta_text", building.asset_ui, bc.centerPosition,
+                    currency, currencyCost, "order_speed_up_button_get_new_order_cta_text", building.asset_ui, bc.centerPosition,
                     () =>
                     {
                         // If the player cannot pay, the store opens and the building stays under
@@ -224,7 +224,7 @@ public class ClickBuildingController : Singleton<ClickBuildingController>
         // Both branches yield the same popup name, so parallel and other queue types share one
         // popup.
         string popupName = building.queue_type == Enum.GetName(typeof(BuildingQueueTypes), BuildingQueueTypes.PARALLEL) ? "IncubatorPopup" : "IncubatorPopup";
-        var c = Singleton<PopupManager>.Instance.GetPopup(popupName).GetComponent<IncubatorPopupController>();
+        var incubatorPopup = Singleton<PopupManager>.Instance.GetPopup(popupName).GetComponent<IncubatorPopupController>();
 
         var itemList = Singleton<DAO>.Instance.data.Elements.Item.Where((x) => x.building_id == building.id).ToList();
         if (itemList == null)
@@ -260,8 +260,8 @@ public class ClickBuildingController : Singleton<ClickBuildingController>
 
             bc.TapDone(true);
             bc.RemoveAllItemPoistions();
-            c.Init(bc, itemList, instanceId);
-            c.ShowPopup();
+            incubatorPopup.Init(bc, itemList, instanceId);
+            incubatorPopup.ShowPopup();
         }
     }
 
