@@ -35,10 +35,10 @@ public class BuildingCurrencyConsumedAnimator : MonoBehaviour
         {
             // An id missing from the configured currencies gives null here.
             var currency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == currencies[i]);
-            var sprite = Resources.Load<Image>(currency.asset_ui);
+            var currencyImage = Resources.Load<Image>(currency.asset_ui);
             
             var behaviour = _prefab.InstantiateAsset<CurrencyConsumedBehaviour>(transform, false);
-            behaviour.Init( sprite.sprite, $"-{amounts[i]}");
+            behaviour.Init( currencyImage.sprite, $"-{amounts[i]}");
 
             var aux = new Vector3(buildingPos.x, buildingPos.y + 1.5f, buildingPos.z);
             var viewPoint =  WorldToCanvasHelper.WorldToCanvasPosition(_canvasRect, Camera.main, aux);
