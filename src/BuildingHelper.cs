@@ -44,20 +44,20 @@ public static class BuildingHelper
         BoxCollider2D collider = theBuilding.GetComponent<BoxCollider2D>();
         if (collider.size.x == 1 && collider.size.y == 1)
         {
-            List<Vector2> v1 = new List<Vector2>();
-            v1.Add(new Vector2(pos.Value.x, pos.Value.y));
-            return v1;
+            List<Vector2> singlePosition = new List<Vector2>();
+            singlePosition.Add(new Vector2(pos.Value.x, pos.Value.y));
+            return singlePosition;
         }
 
-        List<Vector2> v2 = new List<Vector2>();
+        List<Vector2> positions = new List<Vector2>();
         Vector3 p = pos.Value;
         for (int i = 0; i < collider.size.x; i++)
         {
             for (int j = 0; j < collider.size.y; j++)
             {
-                v2.Add(new Vector2(p.x + i, p.y - j));
+                positions.Add(new Vector2(p.x + i, p.y - j));
             }
         }
-        return v2;
+        return positions;
     }
 }
