@@ -46,9 +46,7 @@ public static class WorldToCanvasHelper {
 
 		// Divides by the canvas scale, so a canvas scaled 0.01 turns world size 2 into 200 canvas
 		// units.
-		Vector2 temp = new Vector2 (worldSize.x / scaleRatioWidth, worldSize.y / scaleRatioHeight);
-
-		return temp;
+		return new Vector2 (worldSize.x / scaleRatioWidth, worldSize.y / scaleRatioHeight);
 	}
 
 }
