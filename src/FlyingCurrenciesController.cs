@@ -41,10 +41,10 @@ public class FlyingCurrenciesController : MonoBehaviour {
 
     private void InitPool()
     {
-        // GemCur holds the COIN currency and CoinCur holds GEM; the pools below use the matching
-        // ids, so each pool gets the right icon.
-        Currency GemCur = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == "COIN");
-        Currency CoinCur = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == "GEM");
+        // coinCurrency holds the COIN currency and gemCurrency holds GEM; the pools below use the
+        // matching ids, so each pool gets the right icon.
+        Currency coinCurrency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == "COIN");
+        Currency gemCurrency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == "GEM");
 
         if (!pooledCurrencies.ContainsKey("COIN"))
         {
@@ -70,12 +70,12 @@ public class FlyingCurrenciesController : MonoBehaviour {
             GameObject go;
 
             go = AssetHelper.InstantiateAsset<GameObject>(flyingCurrency, Pool, false);
-            AssetHelper.InstantiateAsset(GemCur.asset_ui, go.transform, false);
+            AssetHelper.InstantiateAsset(coinCurrency.asset_ui, go.transform, false);
             pooledCurrencies["COIN"].Add(go);
             go.SetActive(false);
 
             go = AssetHelper.InstantiateAsset<GameObject>(flyingCurrency, Pool, false);
-            AssetHelper.InstantiateAsset(CoinCur.asset_ui, go.transform, false);
+            AssetHelper.InstantiateAsset(gemCurrency.asset_ui, go.transform, false);
             pooledCurrencies["GEM"].Add(go);
             go.SetActive(false);
 
