@@ -127,7 +127,7 @@ public class FlyingCurrenciesController : MonoBehaviour {
         {
             // Stagger delay: count / flyCurrencyTime / 100 seconds. Example: with a time of 1 s,
             // icon 5 waits 0.05 s.
-            float percentageOfTime = (float)count / (float)flyCurrencyTime;
+            float percentageOfTime = (float)count / flyCurrencyTime;
             yield return new WaitForSeconds(percentageOfTime / 100f);
         }
 
