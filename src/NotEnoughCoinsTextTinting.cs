@@ -91,7 +91,7 @@ public class NotEnoughCoinsTextTinting : MonoBehaviour
         }
     }
 
-    void _CurrencyChangedProxy(string currencyName, int newAmount, int oldcoins, bool newCurrency = false, Vector3? worldPositionChangeOrigin = null)
+    void _CurrencyChangedProxy(string currencyName, int oldAmount, int newAmount, bool newCurrency = false, Vector3? worldPositionChangeOrigin = null)
     {
         if (currencyName == currency.ToString())
         {
