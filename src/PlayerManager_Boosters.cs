@@ -28,8 +28,8 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// <summary>
 	/// Rounds up, e.g. 1.5 × 3 = 4.5 gives 5.
 	/// </summary>
-	public int GetAmountBoosted(float boostingType, int quantity)
+	public int GetAmountBoosted(float boostMultiplier, int quantity)
 	{
-		return Mathf.CeilToInt(quantity * boostingType);
+		return Mathf.CeilToInt(quantity * boostMultiplier);
 	}
 }
