@@ -161,14 +161,14 @@ public class IncubatorPopupController : PopupBaseController
         Utils.RemoveAllChildren(slots);
         // Once a locked item is reached, the items after it are instantiated but never
         // initialized. The first locked item itself still gets Init.
-        bool flag = false;
+        bool lockedItemReached = false;
         foreach (string id in incubatorsSorteds)
         {
             Currency currency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == id);
             Item item = Singleton<DAO>.Instance.data.Elements.Item.FirstOrDefault(x => x.building_id == Singleton<PlayerManager>.Instance.GetBuildingIdFromUUID(_instanceId) && x.currency_id == id);
             GameObject obj = AssetHelper.InstantiateAsset<GameObject>(ItemPrefab, building);
             ItemController ic = obj.GetComponent<ItemController>();
-            if (ic != null && !flag)
+            if (ic != null && !lockedItemReached)
             {
                 ic.Init(item, currency, Info);
             }
@@ -176,7 +176,7 @@ public class IncubatorPopupController : PopupBaseController
             // this building would throw here.
             if (!Singleton<PlayerManager>.Instance.IsThisUnlocked(item.currency_id))
             {
-                flag = true;
+                lockedItemReached = true;
             }
         }
 
