@@ -25,11 +25,11 @@ public class CurrencyController : MonoBehaviour, IPointerDownHandler,  IPointerU
 
         GameObject go = AssetHelper.InstantiateAsset(currency.asset_ui, currencyPosition, false);
 
-        ItemDragController ip = go.GetComponent<ItemDragController>();
-        if (ip != null)
+        ItemDragController dragController = go.GetComponent<ItemDragController>();
+        if (dragController != null)
         {
             // The spawned icon is display-only, so any drag behaviour on it is turned off.
-            ip.MarkUnamovable();
+            dragController.MarkUnamovable();
         }
 
         if (ShouldListenForChanges)
