@@ -89,7 +89,7 @@ public class StoreController : PopupBaseController
         // must lie in the inclusive min..max range.
         foreach(IAP iap in Singleton<DAO>.Instance.data.Store.IAP.Where(x => x.type == "IAP").Where(x => x.min_level_available == 0 || (playerLevel >= x.min_level_available && playerLevel <= x.max_level_available)).ToList())
         {
-            GameObject go = Instantiate(storeItemPrefab, grid, false) as GameObject;
+            GameObject go = Instantiate(storeItemPrefab, grid, false);
             go.GetComponent<StoreItemController>().Init(iap, this);
         }
     }
