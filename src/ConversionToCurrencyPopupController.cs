@@ -99,9 +99,9 @@ public class ConversionToCurrencyPopupController : PopupBaseController
 
         grid.RemoveAllChildren();
 
-        foreach (Recipe i in ingredients)
+        foreach (Recipe ingredient in ingredients)
         {
-            CalculateAndFillInfo(i.currency_id, i.amount);
+            CalculateAndFillInfo(ingredient.currency_id, ingredient.amount);
         }
 
         FillModal();
