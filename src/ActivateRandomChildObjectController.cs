@@ -23,9 +23,9 @@ public class ActivateRandomChildObjectController : MonoBehaviour
                 }
             }
 
-            System.Random gen = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
-            int prob = gen.Next(childCount);
-            transform.GetChild(prob).gameObject.SetActive(true);
+            System.Random random = new System.Random(UnityEngine.Random.Range(0, int.MaxValue));
+            int childIndex = random.Next(childCount);
+            transform.GetChild(childIndex).gameObject.SetActive(true);
         }
     }
 }
