@@ -27,17 +27,17 @@ public class DailySpin : BaseDAO {
         // With spins at levels 1 and 5, player level 7 resolves to the level-5 row.
         List<DailySpin> spinsByPlayerLevel = DAO.Instance.data.Rewards.DailySpin.Where(x => x.playerLevel <= playerLvl).ToList();
 
-        int maxAmountOfToysFound = 0;
-        if (playerLvl > maxAmountOfToysFound) {
+        int highestPlayerLevelFound = 0;
+        if (playerLvl > highestPlayerLevelFound) {
             foreach (var spin in spinsByPlayerLevel) {
-                if (spin.playerLevel <= playerLvl && spin.playerLevel > maxAmountOfToysFound) {
-                    maxAmountOfToysFound = spin.playerLevel;
+                if (spin.playerLevel <= playerLvl && spin.playerLevel > highestPlayerLevelFound) {
+                    highestPlayerLevelFound = spin.playerLevel;
                 }
             }
         }
 
         // Null when no row starts at or below the level, and that null is cached too.
-        DailySpin dailySpinData = spinsByPlayerLevel.Where(y => y.playerLevel == maxAmountOfToysFound).FirstOrDefault();
+        DailySpin dailySpinData = spinsByPlayerLevel.Where(y => y.playerLevel == highestPlayerLevelFound).FirstOrDefault();
 
         dailySpinDataPerPlayerLevel.Add(playerLvl, dailySpinData);
 
