@@ -82,18 +82,18 @@ public class DailySpinPopupController : PopupBaseController
         if (rewardsToDisplay.Count > 0)
         {
             List<Reward> newRewards = DailySpinHelper.GetListOfRewardsByPlayerProgress();
-            bool flagUpdate = false;
+            bool rewardsChanged = false;
             for (int i = 0; i < newRewards.Count; i++)
             {
                 var newReward = newRewards[i];
                 var currentReward = rewardsToDisplay[i];//it is assumed by design that these two lists have the same length
                 if (newReward.type != currentReward.type || newReward.itemId != currentReward.itemId)
                 {
-                    flagUpdate = true;
+                    rewardsChanged = true;
                     break;//no need to keep checking
                 }
             }
-            if (!flagUpdate) { return; }
+            if (!rewardsChanged) { return; }
         }
         if (rewardsGODisplayed.Count > 0)
         {
