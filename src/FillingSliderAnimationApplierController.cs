@@ -13,10 +13,10 @@ public class FillingSliderAnimationApplierController : AnimationApplierControlle
             theSlider = GetComponent<Slider>();
         }
         // An unboxing cast, so the value must be a boxed float; a boxed int throws.
-        var finalXScale = (float)values[0];
+        var finalValue = (float)values[0];
         // Kills the running tween so fast updates don't fight over the slider value.
         theSlider.DOKill();
 
-        return theSlider.DOValue(finalXScale, animationDuration).SetEase(ease);
+        return theSlider.DOValue(finalValue, animationDuration).SetEase(ease);
     }
 }
