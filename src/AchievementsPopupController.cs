@@ -79,10 +79,10 @@ public class AchievementsPopupController : PopupBaseController
         achievementsList = PlayerManager.Instance.GetAchievementsDataToFulfill();
 
         // The bar counts claimed achievements against every defined achievement.
-        var alreadyClaimableAchievementsInButton = PlayerManager.Instance.GetClaimedAchievementIds().Count;
+        var claimedAchievementsCount = PlayerManager.Instance.GetClaimedAchievementIds().Count;
 
         var totalAchievementsToClaim = DAO.Instance.data.Achievements.Achievement.Count;
-        completedAchievementsBar.SetAmountCapacityBarType(alreadyClaimableAchievementsInButton, totalAchievementsToClaim, achievementItemProgressBarColor, achievementItemProgressBarFulfilledColor);
+        completedAchievementsBar.SetAmountCapacityBarType(claimedAchievementsCount, totalAchievementsToClaim, achievementItemProgressBarColor, achievementItemProgressBarFulfilledColor);
 
         // Children are cleared first so repeated Init calls do not duplicate rows.
         achievementsContainer.transform.RemoveAllChildren();
