@@ -63,8 +63,8 @@ public class AchievementItemController : MonoBehaviour
             if(index >= maxDisplayableRewards)
                 return;
 
-            var prefab = rewardPrefab.InstantiateAsset<GameObject>(rewardsContainer.transform, false);
-            var controller = prefab.GetComponent<OrderRewardItemController>();
+            var rewardItem = rewardPrefab.InstantiateAsset<GameObject>(rewardsContainer.transform, false);
+            var controller = rewardItem.GetComponent<OrderRewardItemController>();
             controller.Init(reward, false);
         });
 
