@@ -248,19 +248,19 @@ public class NPCOrderPopupController : PopupBaseController
     {
         // Add throws if the same currency is listed twice, or if the pay currency is also among
         // the required ones.
-        var gemDictionary = new Dictionary<string, int>();
+        var currenciesToPay = new Dictionary<string, int>();
 
         foreach (var requiredCurrency in Singleton<DAO>.Instance.data.Minigame.NPCRequiredCurrency
             .Where(x => x.id == config.npc_currency_required_id))
         {
-            gemDictionary.Add(requiredCurrency.currency_id, requiredCurrency.amount);
+            currenciesToPay.Add(requiredCurrency.currency_id, requiredCurrency.amount);
         }
 
-        gemDictionary.Add(config.currency_to_pay, config.currency_amount_to_pay);
+        currenciesToPay.Add(config.currency_to_pay, config.currency_amount_to_pay);
 
         // Tries to pay all costs at once; if that fails the conversion window is offered and the
         // same start runs on its success callback.
-        if (Singleton<PlayerManager>.Instance.TransactionSpendInGameCurrency(gemDictionary))
+        if (Singleton<PlayerManager>.Instance.TransactionSpendInGameCurrency(currenciesToPay))
         {
             Singleton<PlayerManager>.Instance.SetNewAdventureForNPCBuilding(building.id, config);
             Init(bc, building);
@@ -268,7 +268,7 @@ public class NPCOrderPopupController : PopupBaseController
         }
         else
         {
-            GameUtils.OpenConversionWindowWithConversionAndCurrencies(gemDictionary, () =>
+            GameUtils.OpenConversionWindowWithConversionAndCurrencies(currenciesToPay, () =>
             {
                 Singleton<PlayerManager>.Instance.SetNewAdventureForNPCBuilding(building.id, config);
                 Init(bc, building);
