@@ -57,8 +57,8 @@ public class OrderItemController : MonoBehaviour {
 		// A completed order waits secondsForNextOrderOnComplete, a rejected one
 		// secondsForNextOrderOnReject, then reports cleared with true.
 		if (orderData.status != OrderStatus.IDLE) {
-			float trueTimeInSeconds = orderData.status == OrderStatus.COMPLETED ? order.secondsForNextOrderOnComplete : order.secondsForNextOrderOnReject;
-			timerElement.StartCountdown(orderData.whenShouldDie, trueTimeInSeconds);
+			float totalDuration = orderData.status == OrderStatus.COMPLETED ? order.secondsForNextOrderOnComplete : order.secondsForNextOrderOnReject;
+			timerElement.StartCountdown(orderData.whenShouldDie, totalDuration);
 			unlockOrderPrice.text = Singleton<SpeedUpManager>.Instance.GetCost(timerElement.remainingTimeSpan.TotalSeconds, "CURRENCY").ToString();
 			// The handler is added on each Init without removal, so reusing a card adds another
 			// callback.
@@ -78,12 +78,12 @@ public class OrderItemController : MonoBehaviour {
 		for (int i = 0; i < maxDisplayableReqs; i++) {
 
 			GameObject reqGO = AssetHelper.InstantiateAsset<GameObject>(requirementPrefab, requirementsContainer.transform);
-			OrderRequirementItemController ctrll = reqGO.GetComponent<OrderRequirementItemController>();
+			OrderRequirementItemController requirementController = reqGO.GetComponent<OrderRequirementItemController>();
 			if (i < requirements.Count) {
 				OrderRequirement req = requirements[i];
-				ctrll.Init(req);
+				requirementController.Init(req);
 			} else {
-				ctrll.Init(null);
+				requirementController.Init(null);
 			}
 		}
 
@@ -95,8 +95,8 @@ public class OrderItemController : MonoBehaviour {
 				if (index >= maxDisplayableRewards) return;
 				
 				GameObject rewardGO = AssetHelper.InstantiateAsset<GameObject>(rewardPrefab, rewardsContainer.transform);
-				OrderRewardItemController ctrll = rewardGO.GetComponent<OrderRewardItemController>();
-				ctrll.Init(reward);
+				OrderRewardItemController rewardController = rewardGO.GetComponent<OrderRewardItemController>();
+				rewardController.Init(reward);
 			}
 		);
 
