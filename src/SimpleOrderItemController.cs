@@ -105,17 +105,17 @@ public class SimpleOrderItemController : MonoBehaviour {
 			// Always builds exactly maxDisplayableReqs rows; with the value 1, only the first
 			// requirement is shown and extra ones are ignored.
 			for (int i = 0; i < maxDisplayableReqs; i++) {
-				GameObject sg = AssetHelper.InstantiateAsset<GameObject>(requirementPrefab, requirementsContainer.transform);
-				OrderRequirementItemController sic = sg.GetComponent<OrderRequirementItemController>();
-				orderRequirementItemControllers.Add(sic);
+				GameObject requirementGO = AssetHelper.InstantiateAsset<GameObject>(requirementPrefab, requirementsContainer.transform);
+				OrderRequirementItemController requirementController = requirementGO.GetComponent<OrderRequirementItemController>();
+				orderRequirementItemControllers.Add(requirementController);
 
 				if (i < requirements.Count) {
 					OrderRequirement req = requirements[i];
-					sic.Init(req, progressBarColor);
+					requirementController.Init(req, progressBarColor);
 				} else {
 					// Rows past the available requirements are initialised with null so the slot
 					// still keeps a fixed layout.
-					sic.Init(null);
+					requirementController.Init(null);
 				}
 			}
 
@@ -175,7 +175,7 @@ public class SimpleOrderItemController : MonoBehaviour {
 		if(cost.Key == string.Empty)
 			return;
 
-		Currency curr = Singleton<DAO>.Instance.data.Parameters.Currency.Where(x1 => x1.id == cost.Key).FirstOrDefault();
+		Currency curr = Singleton<DAO>.Instance.data.Parameters.Currency.Where(x => x.id == cost.Key).FirstOrDefault();
 		int currencyCost = cost.Value;
 
 		PopupHelper.OpenSpeedUpPopup("order_speed_up_action_title", "order_speed_up_action_description", curr, currencyCost ,"order_speed_up_button_get_new_order_cta_text", parentPopup.orderIconPrefab, transform.position, () => {
