@@ -118,14 +118,14 @@ public class SimpleOrdersPopupController : PopupBaseController {
 			return;
 		}
 		int counter = 0;
-		foreach (var order in availableOrders) {
-			if (order.status != OrderStatus.NEW) {
+		foreach (var orderData in availableOrders) {
+			if (orderData.status != OrderStatus.NEW) {
 				continue;
 			}
 
-			var o = DAO.Instance.data.Orders.Order.FirstOrDefault(x => x.id == order.orderId);
+			var order = DAO.Instance.data.Orders.Order.FirstOrDefault(x => x.id == orderData.orderId);
 			// Assumes every order id has a matching definition; a missing one would throw here.
-			if (!o.isFullfilled){
+			if (!order.isFullfilled){
 				continue;
 			}
 
@@ -347,16 +347,16 @@ public class SimpleOrdersPopupController : PopupBaseController {
 		}
 		isCompletingOrder = true;
 
-		List<string> valeCurrencies = new List<string>();
-		List<int> valeAmounts = new List<int>();
+		List<string> consumedCurrencies = new List<string>();
+		List<int> consumedAmounts = new List<int>();
 		List<OrderRequirement> orderReqs = DAO.Instance.data.Orders.OrderRequirement.Where(x => x.id == selectedOrder.requirementsId).ToList();
 		foreach (OrderRequirement orderReq in orderReqs) {
-			valeCurrencies.Add(orderReq.currencyId);
-			valeAmounts.Add(orderReq.amount);
+			consumedCurrencies.Add(orderReq.currencyId);
+			consumedAmounts.Add(orderReq.amount);
 		}
 
 		// Notifies the building of the consumed requirements before the order is completed.
-		BuildingManager.Instance.theMainBuilding.NotifyCurrencyConsumed(valeCurrencies, valeAmounts);
+		BuildingManager.Instance.theMainBuilding.NotifyCurrencyConsumed(consumedCurrencies, consumedAmounts);
 
 		PlayerManager.Instance.CompleteOrder(selectedOrder, ObtainBoost(), forced, BuildingManager.Instance.GetOriginPositionForFlyingCurrency(BuildingManager.Instance.theMainBuilding.GetBuildingId()) );
 
