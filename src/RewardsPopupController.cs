@@ -23,13 +23,13 @@ public class RewardsPopupController : PopupBaseController {
 			GameObject rewardGO = AssetHelper.InstantiateAsset(rewardPrefab, rewardsContainer, false);
 			rewardGO.GetComponent<RewardItemGenericController>().Init(reward);
 			if (reward.typeEnum == RewardTypes.currency) {
-				int oldAmount = PlayerManager.Instance.GetInGameCurrencyAmount(reward.itemId);
-				// Assumes the reward was already credited: old minus quantity gives the pre-reward
-				// amount, e.g. 150 held with a reward of 50 reports 100 as the new value.
-				int newAmount = oldAmount - reward.quantity;
+				int newAmount = PlayerManager.Instance.GetInGameCurrencyAmount(reward.itemId);
+				// Assumes the reward was already credited: new minus quantity gives the pre-reward
+				// amount, e.g. 150 held with a reward of 50 reports 100 as the old value.
+				int oldAmount = newAmount - reward.quantity;
 				// Fires the change event from the reward item's position so listeners can animate
 				// from it; a non-positive result is flagged through the fourth argument.
-				PlayerManager.Instance.TriggerOnChangeInGameCurrency(reward.itemId, newAmount, oldAmount, newAmount <= 0, rewardGO.transform.position);
+				PlayerManager.Instance.TriggerOnChangeInGameCurrency(reward.itemId, oldAmount, newAmount, oldAmount <= 0, rewardGO.transform.position);
 			}
 		});
 
