@@ -87,9 +87,9 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                var copyOfBasedValue = (long)PlayerManager.Instance.GetPlayerExperience() - baseExperienceForCurrentLevel;
-                var xpForNextLevelDeducted = (long)experienceForNextLevel - baseExperienceForCurrentLevel;
-                var xpFinal = (int)copyOfBasedValue;
+                var experienceInLevel = PlayerManager.Instance.GetPlayerExperience() - baseExperienceForCurrentLevel;
+                var xpForNextLevelDeducted = experienceForNextLevel - baseExperienceForCurrentLevel;
+                var xpFinal = (int)experienceInLevel;
                 if (earnedAmount != -1)
                 {
                     // With an earned amount the display accumulates from the last shown value, so
@@ -121,12 +121,11 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            var xpForNextLevelDeducted = (long)experienceForNextLevel - baseExperienceForCurrentLevel;
-            var xpFinal = xpValue;
-            playerExperience.gameObject.AddUniqueComponent<LocalizeMe>().UpdateLocalizationKey("generic_amount_slash_total", new object[] { xpFinal, xpForNextLevelDeducted });
+            var xpForNextLevelDeducted = experienceForNextLevel - baseExperienceForCurrentLevel;
+            playerExperience.gameObject.AddUniqueComponent<LocalizeMe>().UpdateLocalizationKey("generic_amount_slash_total", new object[] { xpValue, xpForNextLevelDeducted });
             // Float division keeps the fraction, e.g. 250 of 500 gives 0.5; integer division would
             // give 0.
-            expSlider.value = (int)xpValue / (float)xpForNextLevelDeducted;
+            expSlider.value = xpValue / (float)xpForNextLevelDeducted;
         }
     }
 
