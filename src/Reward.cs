@@ -44,7 +44,6 @@ public class Reward : BaseDAO {
             var rewardWeights = rewardsByKey.Select(x => x.weight).ToList();
             var index = Jalvinix.Common.Utils.ReturnRandomElementWithWeight(rewardWeights, rewardsByKey.Sum(x => x.weight));
 
-            var selectedRewardById = rewardsByKey[index];
             rewards.Add(rewardsByKey[index]);
             rewardsByKey.RemoveAt(index);
             amount--;
