@@ -123,9 +123,7 @@ public partial class PlayerManager : Singleton<PlayerManager>
 
 	public List<AchievementData> GetAchievementsDataToFulfill()
 	{
-		List<AchievementData> result = new List<AchievementData>();
-		result = CreateAchievementDataFromAchievements(GetAchievementsToFullfill());
-		return result;
+		return CreateAchievementDataFromAchievements(GetAchievementsToFullfill());
 	}
 
 	/// <summary>
