@@ -115,8 +115,8 @@ public class Order : BaseDAO {
             // Weights are rebuilt each pass because removed orders no longer count.
             var index = Utils.ReturnRandomElementWithWeight(orderWeights, fullOrdersList.Sum(x => x.weight));
 
-            var selectedOrderById = fullOrdersList[index];
-            selectedOrders.Add(selectedOrderById);
+            var selectedOrder = fullOrdersList[index];
+            selectedOrders.Add(selectedOrder);
             fullOrdersList.RemoveAt(index);
             amountOfOrders--;
         }
