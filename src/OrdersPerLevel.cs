@@ -43,10 +43,10 @@ public class OrdersPerLevel : BaseDAO {
         // Only levels found in the table are cached; misses fall back to the last row on every
         // call.
         if (cachedByLevelOrdersPerLevel.ContainsKey(pLvl) == false) {
-            foreach (var order in DAO.Instance.data.Orders.OrdersPerLevel) {
-                if (order.level == pLvl) {
-                    cachedByLevelOrdersPerLevel.Add(pLvl, order);
-                    return order;
+            foreach (var ordersPerLevel in DAO.Instance.data.Orders.OrdersPerLevel) {
+                if (ordersPerLevel.level == pLvl) {
+                    cachedByLevelOrdersPerLevel.Add(pLvl, ordersPerLevel);
+                    return ordersPerLevel;
                 }
             }
             // Also covers levels below the first defined row.
