@@ -149,9 +149,9 @@ public class AudioManager : Singleton<AudioManager> {
         List<AudioSource> downs = new List<AudioSource>();
         float FadeTime = 0.3f;
 
-        foreach (AudioSource var in musicChannels) {
-            if (var != MusicSource) {
-                downs.Add(var);
+        foreach (AudioSource channel in musicChannels) {
+            if (channel != MusicSource) {
+                downs.Add(channel);
             }
         }
 
@@ -159,13 +159,13 @@ public class AudioManager : Singleton<AudioManager> {
         // Every other music channel fades linearly to zero over about 0.3 seconds, then stops; the
         // new source then rises by 0.1 per 0.3 seconds until it reaches full volume.
         while (downs.Count > 0 && downs[0].volume > 0) {
-            foreach (AudioSource var in downs) {
-                var.volume -= startVolume * Time.deltaTime / FadeTime;
+            foreach (AudioSource channel in downs) {
+                channel.volume -= startVolume * Time.deltaTime / FadeTime;
             }
             yield return null;
         }
-        foreach (AudioSource var in downs) {
-            var.Stop();
+        foreach (AudioSource channel in downs) {
+            channel.Stop();
         }
 
         while (MusicSource.volume < 1.0f) {
@@ -307,16 +307,16 @@ public class AudioManager : Singleton<AudioManager> {
 
     void LoadAllMusic() {
         AudioClip[] loadedAudioClips = Resources.LoadAll<AudioClip>("Audio/Music");
-        foreach (AudioClip var in loadedAudioClips) {
+        foreach (AudioClip clip in loadedAudioClips) {
             // Clip names become the keys; two clips with the same name make Add throw.
-            music.Add(var.name, var);
+            music.Add(clip.name, clip);
         }
     }
 
     void LoadAllSFX() {
         AudioClip[] loadedAudioClips = Resources.LoadAll<AudioClip>("Audio/SFX");
-        foreach (AudioClip var in loadedAudioClips) {
-            sfx.Add(var.name, var);
+        foreach (AudioClip clip in loadedAudioClips) {
+            sfx.Add(clip.name, clip);
         }
     }
 
