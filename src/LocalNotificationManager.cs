@@ -60,9 +60,9 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 
     private void SetupDMNotifications()
     {
-        foreach (var not in DAO.Instance.data.Parameters.Notification)
+        foreach (var notification in DAO.Instance.data.Parameters.Notification)
         {
-            CreateLocalNotification(not.type, LocalizationManager.Instance.GetLocalizationText(not.title), LocalizationManager.Instance.GetLocalizationText(not.message), not.time, -1);
+            CreateLocalNotification(notification.type, LocalizationManager.Instance.GetLocalizationText(notification.title), LocalizationManager.Instance.GetLocalizationText(notification.message), notification.time, -1);
         }
     }
 
