@@ -303,8 +303,8 @@ public partial class PlayerManager : Singleton<PlayerManager>
 			// Loaded data is stamped with the current migration version, a new random number in
 			// 0..99 and this device's identifier on every load.
 			result.migrationVersion = MigrationManager.migrationVersion;
-			System.Random c = new System.Random();
-			result.funNumber = c.Next(0,100);
+			System.Random random = new System.Random();
+			result.funNumber = random.Next(0,100);
 			result.id = SystemInfo.deviceUniqueIdentifier;
 		}
 		// With no file on disk a fresh PlayerData is kept and saved straight away.
@@ -319,12 +319,12 @@ public partial class PlayerManager : Singleton<PlayerManager>
 	/// Any failure in decoding or parsing, or a null result, yields an empty PlayerData instead of
 	/// throwing.
 	/// </summary>
-	public PlayerData DecryptString(string output)
+	public PlayerData DecryptString(string encrypted)
 	{
 		PlayerData basicEmpty = new PlayerData();
 		var serializer = new JsonSerializer();
 		try{
-				json = SimpleXOREncryption.EncryptorDecryptor.EncryptDecrypt(output);
+				json = SimpleXOREncryption.EncryptorDecryptor.EncryptDecrypt(encrypted);
 				
 				var reader = new JsonTextReader(new StringReader(json));
 				var deserialized = serializer.Deserialize<PlayerData>(reader);
