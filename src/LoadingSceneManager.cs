@@ -19,7 +19,7 @@ public class LoadingSceneManager : MonoBehaviour
     /// <summary>
     /// Holds a scene name, not a build index; LoadScene passes it to SceneManager.LoadScene.
     /// </summary>
-    private static string loadingSceneIndex = "LoadingScene";
+    private static string loadingSceneName = "LoadingScene";
 	
     private static string loadedScene;
     /// <summary>
@@ -80,8 +80,8 @@ public class LoadingSceneManager : MonoBehaviour
         Application.backgroundLoadingPriority = ThreadPriority.High;
         sceneToLoad = levelName;
 
-        SceneManager.LoadScene(loadingSceneIndex);
-        loadedScene = loadingSceneIndex;
+        SceneManager.LoadScene(loadingSceneName);
+        loadedScene = loadingSceneName;
     }
 
     void Start()
