@@ -46,10 +46,10 @@ public class PopupManager : Singleton<PopupManager> {
     {
         Clear();
 
-        foreach (Transform go in popupContainer.transform)
+        foreach (Transform child in popupContainer.transform)
         {
             // Child names must be unique, because Dictionary.Add throws on a duplicate name.
-            popups.Add(go.gameObject.name, go.gameObject);
+            popups.Add(child.gameObject.name, child.gameObject);
         }
 
         ready = true;
@@ -73,15 +73,15 @@ public class PopupManager : Singleton<PopupManager> {
             return null;
     }
 
-    public void EnqueuePopup(PopupBaseController go)
+    public void EnqueuePopup(PopupBaseController popup)
     {
-        openedPopups.Add(go);
+        openedPopups.Add(popup);
     }
 
-    public void DequeuePopup(PopupBaseController go)
+    public void DequeuePopup(PopupBaseController popup)
     {
         // Removes every occurrence, so a popup added twice leaves the stack in one call.
-        openedPopups.RemoveAll(x => x == go);
+        openedPopups.RemoveAll(x => x == popup);
     }
     
     private bool DequeuePopup()
