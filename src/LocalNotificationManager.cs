@@ -174,13 +174,12 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
             message = string.Format (LocalizationManager.Instance.GetLocalizationText("sparks_done_local_notification_message"), LocalizationManager.Instance.GetLocalizationText(b.building_name));
         }
 
-        NotificationObject nObj = new NotificationObject()
+        return new NotificationObject()
         {
             title = title,
             message = message,
             time = (s.openTime - now).TotalSeconds
         };
-        return nObj;
     }
 
     public void LoginBonusNotification()

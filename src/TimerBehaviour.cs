@@ -28,9 +28,7 @@ public class TimerBehaviour : MonoBehaviour
                 return TimeSpan.Zero;
             }
            
-            TimeSpan dif = whenShouldItFinish - DateTime.Now;
-
-            return dif;
+            return whenShouldItFinish - DateTime.Now;
         }
     }
     #endregion
