@@ -33,16 +33,16 @@ public class InGameNotificationBubbleProxy : MonoBehaviour
                 return;
             }
 
-            var isVisibleAlready = true;
+            var bubbleExisted = true;
             if (inGameNotificationBubbleGO == null) {
                 // The bubble is made only the first time and reused after; a new bubble is already
                 // visible, so Show is skipped.
                 inGameNotificationBubbleGO = AssetHelper.InstantiateAsset(prefabPath, parent == null ? transform : parent, false);
-                isVisibleAlready = false;
+                bubbleExisted = false;
             }
 
             bubbleController = inGameNotificationBubbleGO.GetComponent<InGameNotificationBubbleController>();
-            if (isVisibleAlready) {
+            if (bubbleExisted) {
                 bubbleController.Show();
             }
 
