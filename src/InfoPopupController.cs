@@ -117,13 +117,13 @@ public class InfoPopupController : MonoBehaviour {
                 foreach (Recipe recipe in recipes)
                 {
                     var currency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == recipe.currency_id);
-                    GameObject obj = Instantiate(infoItem, grid.transform);
+                    GameObject ingredientInfo = Instantiate(infoItem, grid.transform);
                     int required = recipe.amount;
-                    int player = Singleton<PlayerManager>.Instance.GetInGameCurrencyAmount(recipe.currency_id);
+                    int owned = Singleton<PlayerManager>.Instance.GetInGameCurrencyAmount(recipe.currency_id);
                     // Once any ingredient falls short, hasEnough stays false for the rest of the
                     // loop.
-                    hasEnough = hasEnough && player >= required ? true : false;
-                    obj.GetComponent<ItemInfoForBuildController>().Init(currency.asset_ui, required, player);
+                    hasEnough = hasEnough && owned >= required ? true : false;
+                    ingredientInfo.GetComponent<ItemInfoForBuildController>().Init(currency.asset_ui, required, owned);
                 }
             }
         }
