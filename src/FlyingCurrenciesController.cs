@@ -41,8 +41,6 @@ public class FlyingCurrenciesController : MonoBehaviour {
 
     private void InitPool()
     {
-        // coinCurrency holds the COIN currency and gemCurrency holds GEM; the pools below use the
-        // matching ids, so each pool gets the right icon.
         Currency coinCurrency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == "COIN");
         Currency gemCurrency = Singleton<DAO>.Instance.data.Parameters.Currency.FirstOrDefault(x => x.id == "GEM");
 

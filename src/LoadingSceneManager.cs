@@ -16,9 +16,6 @@ public class LoadingSceneManager : MonoBehaviour
     [SerializeField] private Image _fill;
     [SerializeField] private CanvasGroup _canvasGroup;
 
-    /// <summary>
-    /// Holds a scene name, not a build index; LoadScene passes it to SceneManager.LoadScene.
-    /// </summary>
     private static string loadingSceneName = "LoadingScene";
 	
     private static string loadedScene;
